@@ -1,0 +1,74 @@
+using KClmtrBase.KClmtrNative;
+using System;
+using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
+
+namespace KClmtrBase.KClmtrWrapper
+{
+	/// <summary>
+	/// Owns one 160-byte native BlackMatrix. The size passed to new and to delete must stay equal.
+	/// </summary>
+	public unsafe class wBlackMatrix : IDisposable
+	{
+		private BlackMatrix* blackMatrix;
+
+		public wBlackMatrix()
+		{
+			BlackMatrix* ptr = (BlackMatrix*)NativeMethods.@new(160UL);
+			bool flag = false;
+			BlackMatrix* ptr2;
+			try
+			{
+				if (ptr != null)
+				{
+					ptr2 = NativeMethods.BlackMatrix_ctor(ptr);
+					flag = true;
+				}
+				else
+				{
+					ptr2 = null;
+					flag = true;
+				}
+			}
+			finally
+			{
+				// The raw block is freed only if BlackMatrix_ctor throws. A null allocation leaves
+				// blackMatrix null.
+				if (!flag)
+				{
+					NativeMethods.delete((void*)ptr, 160UL);
+				}
+			}
+			this.blackMatrix = ptr2;
+		}
+
+		private void __dtor()
+		{
+			NativeMethods.delete((void*)this.blackMatrix, 160UL);
+		}
+
+		private void dtor_impl()
+		{
+			NativeMethods.delete((void*)this.blackMatrix, 160UL);
+		}
+
+		[HandleProcessCorruptedStateExceptions]
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		{
+			if (A_0)
+			{
+				NativeMethods.delete((void*)this.blackMatrix, 160UL);
+			}
+			else
+			{
+				this.dtor_impl();
+			}
+		}
+
+		public void Dispose()
+		{
+			this.Dispose(true);
+			GC.SuppressFinalize(this);
+		}
+	}
+}

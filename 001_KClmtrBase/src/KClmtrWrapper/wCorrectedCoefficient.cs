@@ -1,0 +1,76 @@
+using KClmtrBase.KClmtrNative;
+using System;
+using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
+
+namespace KClmtrBase.KClmtrWrapper
+{
+	public unsafe partial class wCorrectedCoefficient : IDisposable
+	{
+		private CorrectedCoefficient* coeff;
+
+		public wMatrixDouble ColorMatrix
+		{
+			get
+			{
+				// Reinterprets the coefficient object as a MatrixDouble. This relies on the colour
+				// matrix starting at offset zero of the native object.
+				return new wMatrixDouble((MatrixDouble*)this.coeff);
+			}
+		}
+
+		public wCorrectedCoefficient()
+		{
+			// The 40 bytes here must match the size used when the object is deleted.
+			CorrectedCoefficient* ptr = (CorrectedCoefficient*)NativeMethods.@new(40UL);
+			bool flag = false;
+			CorrectedCoefficient* ptr2;
+			try
+			{
+				if (ptr != null)
+				{
+					ptr2 = NativeMethods.CorrectedCoefficient_ctor(ptr);
+					flag = true;
+				}
+				else
+				{
+					ptr2 = null;
+					flag = true;
+				}
+			}
+			finally
+			{
+				// Freed only when CorrectedCoefficient_ctor throws.
+				if (!flag)
+				{
+					NativeMethods.delete((void*)ptr, 40UL);
+				}
+			}
+			this.coeff = ptr2;
+		}
+
+		private void __dtor()
+		{
+			this.dtor_impl();
+		}
+
+		[HandleProcessCorruptedStateExceptions]
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		{
+			if (A_0)
+			{
+				this.dtor_impl();
+			}
+			else
+			{
+				this.dtor_impl();
+			}
+		}
+
+		public void Dispose()
+		{
+			this.Dispose(true);
+			GC.SuppressFinalize(this);
+		}
+	}
+}

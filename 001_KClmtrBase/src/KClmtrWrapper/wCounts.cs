@@ -1,0 +1,159 @@
+using KClmtrBase.KClmtrNative;
+using System;
+using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
+
+namespace KClmtrBase.KClmtrWrapper
+{
+	public unsafe partial class wCounts : IDisposable
+	{
+		/// <summary>
+		/// Owns one 48-byte native Counts. The same size is used for new and delete.
+		/// </summary>
+		private Counts* counts;
+
+		public int Th1
+		{
+			get
+			{
+				return NativeMethods.Counts_getTh1(this.counts);
+			}
+		}
+
+		public int Th2
+		{
+			get
+			{
+				return NativeMethods.Counts_getTh2(this.counts);
+			}
+		}
+
+		public int Therm
+		{
+			get
+			{
+				return NativeMethods.Counts_getTherm(this.counts);
+			}
+		}
+
+		public MeasurementRange RedRange
+		{
+			get
+			{
+				return NativeMethods.Counts_getRedRange(this.counts);
+			}
+		}
+
+		public MeasurementRange GreenRange
+		{
+			get
+			{
+				return NativeMethods.Counts_getGreenRange(this.counts);
+			}
+		}
+
+		public MeasurementRange BlueRange
+		{
+			get
+			{
+				return NativeMethods.Counts_getBlueRange(this.counts);
+			}
+		}
+
+		public uint ErrorCode
+		{
+			get
+			{
+				return NativeMethods.Counts_getErrorCode(this.counts);
+			}
+		}
+
+		/// <summary>
+		/// Builds a new native Counts from other. The argument is not stored or freed, so the
+		/// caller keeps ownership of it.
+		/// </summary>
+		public wCounts(Counts* other)
+		{
+			Counts* ptr = (Counts*)NativeMethods.@new(48UL);
+			bool flag = false;
+			Counts* ptr2;
+			try
+			{
+				if (ptr != null)
+				{
+					ptr2 = NativeMethods.Counts_ctor(ptr, other);
+					flag = true;
+				}
+				else
+				{
+					ptr2 = null;
+					flag = true;
+				}
+			}
+			finally
+			{
+				// The raw block is freed only when Counts_ctor throws. A null allocation leaves
+				// counts null.
+				if (!flag)
+				{
+					NativeMethods.delete((void*)ptr, 48UL);
+				}
+			}
+			this.counts = ptr2;
+		}
+
+		public wCounts()
+		{
+			Counts* ptr = (Counts*)NativeMethods.@new(48UL);
+			bool flag = false;
+			Counts* ptr2;
+			try
+			{
+				if (ptr != null)
+				{
+					ptr2 = NativeMethods.Counts_ctor(ptr);
+					flag = true;
+				}
+				else
+				{
+					ptr2 = null;
+					flag = true;
+				}
+			}
+			finally
+			{
+				if (!flag)
+				{
+					NativeMethods.delete((void*)ptr, 48UL);
+				}
+			}
+			this.counts = ptr2;
+		}
+
+		private void __dtor()
+		{
+			this.dtor_impl();
+		}
+
+		[HandleProcessCorruptedStateExceptions]
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		{
+			// Explicit disposal and the false branch run the same teardown.
+			if (A_0)
+			{
+				this.dtor_impl();
+			}
+			else
+			{
+				this.dtor_impl();
+			}
+		}
+
+		public void Dispose()
+		{
+			// Finalization is suppressed only after the native object has been released.
+			this.Dispose(true);
+			GC.SuppressFinalize(this);
+		}
+	}
+}

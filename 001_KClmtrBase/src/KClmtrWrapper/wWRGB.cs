@@ -1,0 +1,87 @@
+using KClmtrBase.KClmtrNative;
+using System;
+using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
+
+namespace KClmtrBase.KClmtrWrapper
+{
+	/// <summary>
+	/// Owns one 96-byte native WRGB. The 96 in new must match the 96 in every delete.
+	/// </summary>
+	public unsafe class wWRGB : IDisposable
+	{
+		private WRGB* wrgb;
+
+		private void __dtor()
+		{
+			NativeMethods.delete((void*)this.wrgb, 96UL);
+		}
+
+		public wWRGB(WRGB* WRGB)
+		{
+		}
+
+		public wWRGB()
+		{
+			WRGB* ptr = (WRGB*)NativeMethods.@new(96UL);
+			bool flag = false;
+			WRGB* ptr2;
+			try
+			{
+				if (ptr != null)
+				{
+					ptr2 = NativeMethods.WRGB_ctor(ptr);
+					flag = true;
+				}
+				else
+				{
+					ptr2 = null;
+					flag = true;
+				}
+			}
+			finally
+			{
+				// The raw block is freed only if WRGB_ctor throws.
+				if (!flag)
+				{
+					NativeMethods.delete((void*)ptr, 96UL);
+				}
+			}
+			this.wrgb = ptr2;
+		}
+
+		/// <summary>
+		/// Copy-constructs the wrapped WRGB into caller-supplied storage and returns that same
+		/// pointer. a must point at 96 bytes the caller owns.
+		/// </summary>
+		public WRGB* getNative(WRGB* a)
+		{
+			NativeMethods.WRGB_ctor(a, this.wrgb);
+			return a;
+		}
+
+		private void dtor_impl()
+		{
+			NativeMethods.delete((void*)this.wrgb, 96UL);
+		}
+
+		[HandleProcessCorruptedStateExceptions]
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		{
+			if (A_0)
+			{
+				NativeMethods.delete((void*)this.wrgb, 96UL);
+			}
+			else
+			{
+				this.dtor_impl();
+			}
+		}
+
+		public void Dispose()
+		{
+			this.Dispose(true);
+			GC.SuppressFinalize(this);
+		}
+	}
+}
