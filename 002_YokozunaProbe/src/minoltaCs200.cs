@@ -191,9 +191,8 @@ namespace YokozunaProbe
                 else
                 {
                     string receve_str = recieveDat.ToString();
-                    // Substring(2) keeps everything from index 2 on, so the test passes only when
-                    // the reply is exactly "OK" after its first two characters.
-                    if(receve_str.Substring(2) == "OK")
+                    // The status stands at the start of the reply, as measureData reads "ER" there.
+                    if(receve_str.Substring(0, 2) == "OK")
                     {
                         int sleep_time;
                         

@@ -19,6 +19,30 @@ namespace KClmtrBase.KClmtrWrapper
 
 		public wWRGB(WRGB* WRGB)
 		{
+			WRGB* ptr = (WRGB*)NativeMethods.@new(96UL);
+			bool flag = false;
+			WRGB* ptr2;
+			try
+			{
+				if (ptr != null)
+				{
+					ptr2 = NativeMethods.WRGB_ctor(ptr, WRGB);
+					flag = true;
+				}
+				else
+				{
+					ptr2 = null;
+					flag = true;
+				}
+			}
+			finally
+			{
+				if (!flag)
+				{
+					NativeMethods.delete((void*)ptr, 96UL);
+				}
+			}
+			this.wrgb = ptr2;
 		}
 
 		public wWRGB()

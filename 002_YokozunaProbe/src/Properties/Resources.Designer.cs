@@ -81,6 +81,24 @@ namespace YokozunaProbe.Properties {
         }
         
         /// <summary>
+        ///   Check that the probe is running. に類似しているローカライズされた文字列を検索します。
+        /// </summary>
+        internal static string ELSE_MESSAGE_CHECK_IS_RUNNING {
+            get {
+                return ResourceManager.GetString("ELSE_MESSAGE_CHECK_IS_RUNNING", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Wait for the calibration. に類似しているローカライズされた文字列を検索します。
+        /// </summary>
+        internal static string ELSE_MESSAGE_WAIT_CALIBRATION {
+            get {
+                return ResourceManager.GetString("ELSE_MESSAGE_WAIT_CALIBRATION", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   CALIBRATE に類似しているローカライズされた文字列を検索します。
         /// </summary>
         internal static string GET_MESSAGE_CALIBRATE {
