@@ -5,21 +5,25 @@ using YokozunaProbe;
 
 namespace Tests
 {
-    /// <summary>Drivers over the native SDK stand-ins and the CA-SDK2 and CA-200 stand-ins.</summary>
-    public class SdkDriverTests
+    /// <summary>Each driver test starts in the light D65 at 100 cd/m2.</summary>
+    public abstract class DriverTests
     {
-        public SdkDriverTests()
+        protected DriverTests()
         {
             Light.Set(Light.D65);
         }
 
-        static CIExyY Read(IProbe probe, int expected = 0)
+        protected static CIExyY Read(IProbe probe, int expected = 0)
         {
             var xyY = new CIExyY();
             Assert.Equal(expected, probe.read(ref xyY));
             return xyY;
         }
+    }
 
+    /// <summary>Drivers over the native SDK stand-ins and the CA-SDK2 and CA-200 stand-ins.</summary>
+    public class SdkDriverTests : DriverTests
+    {
         [Fact]
         public void EyeOneReadsOnlyAfterCalibrationWithOffsets()
         {
@@ -53,6 +57,7 @@ namespace Tests
             Assert.Equal((3127, 3290, 100f), (xyY.x4, xyY.y4, xyY.Y));
             Assert.Contains(sync, output.ToString());
             probe.Close();
+            Assert.False(probe.isConnected());
             Assert.Throws<ArgumentException>(() => new JETI_specbos_spectraval("", 3, "JETI: specbos 1201"));
         }
 
@@ -116,20 +121,8 @@ namespace Tests
     }
 
     /// <summary>Drivers over the serial meter stand-in.</summary>
-    public class SerialDriverTests
+    public class SerialDriverTests : DriverTests
     {
-        public SerialDriverTests()
-        {
-            Light.Set(Light.D65);
-        }
-
-        static CIExyY Read(IProbe probe, int expected = 0)
-        {
-            var xyY = new CIExyY();
-            Assert.Equal(expected, probe.read(ref xyY));
-            return xyY;
-        }
-
         [Fact]
         public void CrProbeConnectsToACr250AndReads()
         {

@@ -20,8 +20,7 @@ namespace KClmtrBase.KClmtrNative
             public bool open, zeroNoise, aimingLights, fftCosine, fftSmoothing, dbDiscount, percentDiscount;
             public PercentMode percentMode; public DecibelMode dbMode; public SpeedMode speed = SpeedMode.Normal;
             public bool[] deletedCalFiles = new bool[97];
-            public Thread measuring, flickering, counting;
-            public volatile bool stopMeasuring, stopFlicker, stopCounts;
+            public readonly Stream measuring = new Stream(), flickering = new Stream(), counting = new Stream();
         }
 
         static Meter M(KClmtr* k) => (Meter)GCHandle.FromIntPtr(k->meter).Target;
@@ -87,86 +86,82 @@ namespace KClmtrBase.KClmtrNative
             if (!m.open) result->errorcode = ERROR_PORT_CLOSED;
         }
 
-        static void Start(ref Thread thread, Action<Meter> body, Meter m)
-        {
-            if (thread != null) return;
-            thread = new Thread(() => body(m)) { IsBackground = true };
-            thread.Start();
-        }
-
-        static void Stop(ref Thread thread)
-        {
-            thread?.Join();
-            thread = null;
-        }
-
         static int IntervalMs(Meter m) => m.speed == SpeedMode.Fast ? 50 : m.speed == SpeedMode.Normal ? 100 : 200;
+
+        /// <summary>A background thread that repeats one step until stopped.</summary>
+        sealed class Stream
+        {
+            Thread thread;
+            volatile bool stop;
+
+            public bool Running => thread != null;
+
+            public void Start(Meter m, Action step)
+            {
+                if (thread != null) return;
+                stop = false;
+                thread = new Thread(() => { while (!stop) { step(); Thread.Sleep(IntervalMs(m)); } }) { IsBackground = true };
+                thread.Start();
+            }
+
+            public void Stop()
+            {
+                stop = true;
+                thread?.Join();
+                thread = null;
+            }
+        }
 
         public static void KClmtr_startMeasuring(KClmtr* k)
         {
             Meter m = M(k);
             if (!m.open) return;
-            m.stopMeasuring = false;
-            Start(ref m.measuring, meter =>
+            m.measuring.Start(m, () =>
             {
-                while (!meter.stopMeasuring)
-                {
-                    Measurement r;
-                    Measure(meter, &r, 1);
-                    meter.measure(&r);
-                    Thread.Sleep(IntervalMs(meter));
-                }
-            }, m);
+                Measurement r;
+                Measure(m, &r, 1);
+                m.measure(&r);
+            });
         }
 
-        public static void KClmtr_stopMeasuring(KClmtr* k) { Meter m = M(k); m.stopMeasuring = true; Stop(ref m.measuring); }
-        public static bool KClmtr_isMeasure(KClmtr* k) => M(k).measuring != null;
+        public static void KClmtr_stopMeasuring(KClmtr* k) => M(k).measuring.Stop();
+        public static bool KClmtr_isMeasure(KClmtr* k) => M(k).measuring.Running;
 
         public static void KClmtr_startMeasureCounts(KClmtr* k)
         {
             Meter m = M(k);
             if (!m.open) return;
-            m.stopCounts = false;
-            Start(ref m.counting, meter =>
+            m.counting.Start(m, () =>
             {
-                while (!meter.stopCounts)
+                double[] light = Light();
+                Counts c = new Counts
                 {
-                    double[] light = Light();
-                    Counts c = new Counts
-                    {
-                        RedRange = Colorimetry.RangeOf(light[0]), GreenRange = Colorimetry.RangeOf(light[1]), BlueRange = Colorimetry.RangeOf(light[2]),
-                        Th1 = (int)(light[0] * 1000), Th2 = (int)(light[2] * 1000), Therm = (int)(light[1] * 1000),
-                    };
-                    meter.counts(&c);
-                    Thread.Sleep(IntervalMs(meter));
-                }
-            }, m);
+                    RedRange = Colorimetry.RangeOf(light[0]), GreenRange = Colorimetry.RangeOf(light[1]), BlueRange = Colorimetry.RangeOf(light[2]),
+                    Th1 = (int)(light[0] * 1000), Th2 = (int)(light[2] * 1000), Therm = (int)(light[1] * 1000),
+                };
+                m.counts(&c);
+            });
         }
 
-        public static void KClmtr_stopMeasureCounts(KClmtr* k) { Meter m = M(k); m.stopCounts = true; Stop(ref m.counting); }
-        public static bool KClmtr_isMeasureCounts(KClmtr* k) => M(k).counting != null;
+        public static void KClmtr_stopMeasureCounts(KClmtr* k) => M(k).counting.Stop();
+        public static bool KClmtr_isMeasureCounts(KClmtr* k) => M(k).counting.Running;
 
         public static int KClmtr_startFlicker(KClmtr* k)
         {
             Meter m = M(k);
             if (!m.open) return (int)ERROR_PORT_CLOSED;
-            m.stopFlicker = false;
-            Start(ref m.flickering, meter =>
+            m.flickering.Start(m, () =>
             {
-                while (!meter.stopFlicker)
-                {
-                    Flicker f;
-                    MeasureFlicker(meter, &f);
-                    meter.flicker(&f);
-                    Flicker_dtor(&f);
-                    Thread.Sleep(IntervalMs(meter));
-                }
-            }, m);
+                Flicker f;
+                MeasureFlicker(m, &f);
+                m.flicker(&f);
+                Flicker_dtor(&f);
+            });
             return 0;
         }
 
-        public static void KClmtr_stopFlicker(KClmtr* k) { Meter m = M(k); m.stopFlicker = true; Stop(ref m.flickering); }
-        public static bool KClmtr_isFlickering(KClmtr* k) => M(k).flickering != null;
+        public static void KClmtr_stopFlicker(KClmtr* k) => M(k).flickering.Stop();
+        public static bool KClmtr_isFlickering(KClmtr* k) => M(k).flickering.Running;
 
         /// <summary>Samples the (modulated) light and finds the strongest peaks of its spectrum.</summary>
         static void MeasureFlicker(Meter m, Flicker* f)
