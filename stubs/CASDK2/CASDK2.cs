@@ -78,8 +78,6 @@ namespace CASDK2
         internal bool connected = true;
         private readonly CASDK2Probe probe = new CASDK2Probe();
         private readonly CASDK2Memory memory = new CASDK2Memory();
-        private int syncMode, averagingMode, displayMode;
-        private double syncFrequency;
 
         public int get_Memory(ref CASDK2Memory m) { m = memory; return connected ? ErrorCodes.NoError : ErrorCodes.NotConnected; }
 
@@ -89,21 +87,18 @@ namespace CASDK2
         public int put_SyncMode(int mode, double frequency)
         {
             if (mode < 0 || mode > 5 || (mode == 3 && (frequency < 40 || frequency > 240))) return ErrorCodes.InvalidParameter;
-            syncMode = mode; syncFrequency = frequency;
             return connected ? ErrorCodes.NoError : ErrorCodes.NotConnected;
         }
 
         public int put_AveragingMode(int mode)
         {
             if (mode < 0 || mode > 3) return ErrorCodes.InvalidParameter;
-            averagingMode = mode;
             return connected ? ErrorCodes.NoError : ErrorCodes.NotConnected;
         }
 
         public int put_DisplayMode(int mode)
         {
             if (mode < 0 || mode > 9) return ErrorCodes.InvalidParameter;
-            displayMode = mode;
             return connected ? ErrorCodes.NoError : ErrorCodes.NotConnected;
         }
 
