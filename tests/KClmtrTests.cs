@@ -195,6 +195,9 @@ namespace Tests
             using (wGamutSpec wide = new wGamutSpec(0.68, 0.32, 0.265, 0.69, 0.15, 0.06, 0.3127, 0.3290, 100))
             using (wMeasurement green = wMeasurement.fromRGB(0, 1, 0, wide))
                 Assert.Equal(0.265, green.CIE1931_x, 4);
+            using (wMeasurement target = new wMeasurement())
+            using (wMeasurement source = wMeasurement.fromxyY(0.3127, 0.3290, 100))
+                Assert.Equal(100, target.op_Assign(source).BigY, 6);
             Assert.Equal(34.262591, wMeasurement.toNits(10), 6);
             Assert.Equal(10, wMeasurement.toFootLamberts(34.262591), 6);
         }
@@ -222,9 +225,11 @@ namespace Tests
             using (var d = new wMatrixDouble(2, 3)) { Assert.Equal((2u, 3u), (d.Row, d.Column)); d.initializeV(4, 5); Assert.Equal((4u, 5u), (d.Row, d.Column)); }
             using (var f = new wMatrixFloat(1, 2)) Assert.Equal((1u, 2u), (f.Row, f.Column));
             using (var i = new wMatrixInt()) Assert.Equal(0u, i.Row);
-            var twice = new wMatrixDouble(1, 1);
-            twice.Dispose();
-            twice.Dispose();
+            foreach (IDisposable twice in new IDisposable[] { new wMatrixDouble(1, 1), new wBlackMatrix(), new wFlicker(), new wWRGB() })
+            {
+                twice.Dispose();
+                twice.Dispose();
+            }
             using (var coefficient = new wCorrectedCoefficient()) Assert.Equal(3u, coefficient.ColorMatrix.Row);
             using (var settings = new wFlickerSetting()) { }
             using (var black = new wBlackMatrix()) { }
@@ -239,7 +244,10 @@ namespace Tests
             FlickerSetting.RangeCorrecionArray entry = new FlickerSetting.RangeCorrecionArray { rangeOfHz = new FlickerSetting.Range { start = 40, end = 60 } };
             using (var correction = new wFlickerSetting.wRangeCorrecionArray(&entry))
             using (var range = correction.rangeOfHz)
+            {
                 Assert.Equal(40, range.start);
+                range.Dispose();
+            }
         }
 
         [Fact]

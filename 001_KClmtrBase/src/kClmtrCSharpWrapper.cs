@@ -813,6 +813,7 @@ namespace KClmtrBase
             {
 
 				wMeasurement wm = new wMeasurement(m);
+				*this.m = *wm.m;
 				IDisposable disposable = wm;
 				disposable.Dispose();
 				return this;
@@ -826,14 +827,14 @@ namespace KClmtrBase
             public static wMeasurement fromXYZ(double X, double Y, double Z)
             {
 
-				wGamutSpec spec = wGamutSpec.fromCode(GamutCode.REC709);
+				using wGamutSpec spec = wGamutSpec.fromCode(GamutCode.REC709);
 				return fromXYZ(X, Y, Z, spec);
             }
 
             public static wMeasurement fromxyY(double x, double y, double Y)
             {
 
-				wGamutSpec spec = wGamutSpec.fromCode(GamutCode.REC709);
+				using wGamutSpec spec = wGamutSpec.fromCode(GamutCode.REC709);
 				return fromxyY(x, y, Y, spec);
             }
 
@@ -841,7 +842,7 @@ namespace KClmtrBase
             public static wMeasurement fromuvprimeY(double u, double v, double Y)
             {
 
-				wGamutSpec spec = wGamutSpec.fromCode(GamutCode.REC709);
+				using wGamutSpec spec = wGamutSpec.fromCode(GamutCode.REC709);
 				return fromuvprimeY(u, v, Y, spec);
             }
 
@@ -849,14 +850,14 @@ namespace KClmtrBase
             public static wMeasurement fromTempduvY(double _temp, double _tempduv, double Y)
             {
 
-				wGamutSpec spec = wGamutSpec.fromCode(GamutCode.REC709);
+				using wGamutSpec spec = wGamutSpec.fromCode(GamutCode.REC709);
 				return fromTempduvY(_temp, _tempduv, Y, spec);
             }
 
             public static wMeasurement fromnmduvY(double _nm, double _nmduv, double Y)
             {
 
-				wGamutSpec spec = wGamutSpec.fromCode(GamutCode.REC709);
+				using wGamutSpec spec = wGamutSpec.fromCode(GamutCode.REC709);
 				return fromnmduvY(_nm, _nmduv, Y, spec);
             }
 
@@ -864,7 +865,7 @@ namespace KClmtrBase
             public static wMeasurement fromRGB(double red, double green, double blue)
             {
 
-				wGamutSpec spec = wGamutSpec.fromCode(GamutCode.REC709);
+				using wGamutSpec spec = wGamutSpec.fromCode(GamutCode.REC709);
 				return fromRGB(red, green, blue, spec);
             }
 
@@ -1047,6 +1048,7 @@ namespace KClmtrBase
 				{
 
 					TcppDelete_6(r, 8u);
+					r = null;
 				}
 
 				public void Dispose()

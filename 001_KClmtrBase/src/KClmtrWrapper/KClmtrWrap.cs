@@ -19,6 +19,15 @@ namespace KClmtrBase.KClmtrWrapper
 
 		private unsafe KClmtr* _kclmtr;
 
+		/// <summary>
+		/// The callbacks handed to the native SubClass, kept alive as long as this wrapper.
+		/// </summary>
+		private DelMeasure measure;
+
+		private DelFlicker flicker;
+
+		private DelCounts counts;
+
 		public event EventHandler<MeasureEventArgs> measureEvent
 		{
 			// Synchronized locks on this instance, so concurrent subscribes and unsubscribes
@@ -89,9 +98,9 @@ namespace KClmtrBase.KClmtrWrapper
 		/// </summary>
 		public unsafe KClmtrWrap()
 		{
-			DelMeasure measure = new DelMeasure(printMeasure);
-			DelFlicker flicker = new DelFlicker(printFlicker);
-			DelCounts counts = new DelCounts(printCounts);
+			DelMeasure measure = this.measure = new DelMeasure(printMeasure);
+			DelFlicker flicker = this.flicker = new DelFlicker(printFlicker);
+			DelCounts counts = this.counts = new DelCounts(printCounts);
 			SubClass* ptr = (SubClass*)NativeMethods.@new(6200UL);
 			bool flag = false;
 			SubClass* ptr2;

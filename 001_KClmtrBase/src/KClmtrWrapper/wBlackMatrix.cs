@@ -63,6 +63,7 @@ namespace KClmtrBase.KClmtrWrapper
 			{
 				this.dtor_impl();
 			}
+			this.blackMatrix = null;
 		}
 
 		public void Dispose()

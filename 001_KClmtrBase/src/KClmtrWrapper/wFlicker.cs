@@ -174,11 +174,12 @@ namespace KClmtrBase.KClmtrWrapper
 		private void dtor_impl()
 		{
 			Flicker* ptr = this.f;
-			// f is null when allocation failed, so there is nothing to destroy.
+			// f is null when allocation failed or after an earlier disposal, so there is nothing to destroy.
 			if (ptr != null)
 			{
 				NativeMethods.Flicker_dtor(ptr);
 				NativeMethods.delete((void*)ptr, 192UL);
+				this.f = null;
 			}
 		}
 

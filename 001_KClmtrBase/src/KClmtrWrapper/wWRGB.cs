@@ -100,6 +100,7 @@ namespace KClmtrBase.KClmtrWrapper
 			{
 				this.dtor_impl();
 			}
+			this.wrgb = null;
 		}
 
 		public void Dispose()
