@@ -134,6 +134,14 @@ namespace Tests
                 Assert.Equal((3127, 3290, 100f), (xyY.x4, xyY.y4, xyY.Y));
                 probe.Close();
             }
+            Light.Set(null);
+            using (var meter = new SerialStandIn("cr250"))
+            {
+                var probe = new CrProbe(3, meter.Port);
+                Assert.True(probe.isConnected());
+                Read(probe, 2);
+                probe.Close();
+            }
         }
 
         [Fact]

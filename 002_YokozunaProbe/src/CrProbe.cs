@@ -76,6 +76,8 @@ namespace YokozunaProbe
                     {
                         result = cr_probe.getMeasuredData(out readings[i]);
                         Console.WriteLine(" [CrProbe] read_data[{0}] = [x:{1}, y:{2}, Y:{3}]", i, readings[i].x4, readings[i].y4, readings[i].Y);
+                        if (result != 0)
+                            break;
                     }
                     else
                     {

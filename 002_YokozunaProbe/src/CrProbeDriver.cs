@@ -1,5 +1,6 @@
 using System;
 
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO.Ports;
 using System.Threading;
@@ -37,7 +38,7 @@ namespace YokozunaProbe
         /// clears it after reading, so a late reply from an earlier command can be taken as the
         /// answer to the next one.
         /// </summary>
-        private Queue<string> receivedQ = new Queue<string>();
+        private ConcurrentQueue<string> receivedQ = new ConcurrentQueue<string>();
 
         public CrProbeDriver()
         {
@@ -109,13 +110,12 @@ namespace YokozunaProbe
         /// </summary>
         public bool setInitialSetting()
         {
-            // The results are ORed together, so this returns true if any single setting succeeded,
-            // not only when all of them did.
-            bool result = false;
-            result |= set_ex_mode();
-            result |= set_exposure_x();
-            result |= set_speed();
-            result |= set_sync_mode();
+            // Every setting is sent; the result is true only when all of them succeeded.
+            bool result = true;
+            result &= set_ex_mode();
+            result &= set_exposure_x();
+            result &= set_speed();
+            result &= set_sync_mode();
             return result;
         }
 
@@ -130,9 +130,8 @@ namespace YokozunaProbe
             if (result && id != "")
             {
                 ret_data.Clear();
-                // Uses |= on a value that is already true, so the outcome of the "SM" step does
-                // not change the returned result.
-                result |= this.ExecCommand("SM", "ExposureMode", id, RECIEVE_WAIT_MIDUAM, ref ret_data);
+                // The outcome of the "SM" step decides the returned result.
+                result &= this.ExecCommand("SM", "ExposureMode", id, RECIEVE_WAIT_MIDUAM, ref ret_data);
             }
             return result;
         }
@@ -154,7 +153,7 @@ namespace YokozunaProbe
             if (result && id != "")
             {
                 ret_data.Clear();
-                result |= this.ExecCommand("SM", "Speed", id, RECIEVE_WAIT_MIDUAM, ref ret_data);
+                result &= this.ExecCommand("SM", "Speed", id, RECIEVE_WAIT_MIDUAM, ref ret_data);
             }
             return result;
         }
@@ -167,7 +166,7 @@ namespace YokozunaProbe
             if (result && id != "")
             {
                 ret_data.Clear();
-                result |= this.ExecCommand("SM", "SyncMode", id, RECIEVE_WAIT_MIDUAM, ref ret_data);
+                result &= this.ExecCommand("SM", "SyncMode", id, RECIEVE_WAIT_MIDUAM, ref ret_data);
             }
             return result;
         }
@@ -231,15 +230,15 @@ namespace YokozunaProbe
         public int getMeasuredData(out CIExyY ret_data)
         {
             ret_data = new CIExyY();
-            bool result = false;
+            bool result = true;
             List<string> ret_msg_xy = new List<string>();
-            // result is ORed, so one successful reply is enough to pass the check below. The
-            // empty-string checks are what reject a missing reply.
-            result |= this.ExecCommand("RM", "xy", "", RECIEVE_WAIT_MIDUAM, ref ret_msg_xy);
+            // Both replies must be OK to pass the check below. The empty-string checks are what
+            // reject a missing reply.
+            result &= this.ExecCommand("RM", "xy", "", RECIEVE_WAIT_MIDUAM, ref ret_msg_xy);
             string ret_str_xy = ret_msg_xy.Count > 0 ? ret_msg_xy[0].ToString() : "";
 
             List<string> ret_msg_Y = new List<string>();
-            result |= this.ExecCommand("RM", "Y", "", RECIEVE_WAIT_MIDUAM, ref ret_msg_Y);
+            result &= this.ExecCommand("RM", "Y", "", RECIEVE_WAIT_MIDUAM, ref ret_msg_Y);
             string ret_str_Y = ret_msg_Y.Count > 0 ? ret_msg_Y[0].ToString() : "";
 
             if (result && ret_str_xy != "" && ret_str_Y != "")
@@ -346,7 +345,7 @@ namespace YokozunaProbe
         {
             bool result = true;
 
-            // Returns as soon as the first line arrives, and does not wait for the whole reply.
+            // Waits for the first line; a choices reply then waits for each of the lines it lists.
             for (int i = 0; i < wait_count; i++)
             {
                 if (receivedQ.Count != 0)
@@ -358,7 +357,7 @@ namespace YokozunaProbe
 
             if (receivedQ.Count != 0)
             {
-                string msg = receivedQ.Dequeue();
+                receivedQ.TryDequeue(out string msg);
                 string[] msg_split = msg.Split(RECIEVE_MSG_SEPARATOR);
                 result = RECIEVE_MSG_TYPE_OK == msg_split[RECIEVE_MSG_TYPE];
                 ret_data.Add(msg_split[RECIEVE_MSG_RESULT]);
@@ -371,10 +370,14 @@ namespace YokozunaProbe
                     int.TryParse(msg_split[RECIEVE_MSG_RESULT], out num);
                     for (int i = 0; i < num; ++i)
                     {
-                        if (receivedQ.Count != 0)
+                        for (int wait = 0; wait < wait_count && receivedQ.Count == 0; wait++)
+                        {
+                            Thread.Sleep(RECIEVE_WAIT_SHORT);
+                        }
+                        if (receivedQ.TryDequeue(out string line))
                         {
 
-                            ret_data.Add(receivedQ.Dequeue());
+                            ret_data.Add(line);
                             ret_num += 1;
                         }
                         else

@@ -24,7 +24,8 @@ def xyY():
 
 
 class Cr250:
-    """Lines "CMD [FUNC [PARAM]]"; replies "OK|ER:0:COMMAND:RESULT", RC lists follow as "ID,Name"."""
+    """Lines "CMD [FUNC [PARAM]]"; replies "OK|ER:0:COMMAND:RESULT", RC lists follow as "ID,Name".
+    In darkness "RM xy" answers ER: the light has no chromaticity."""
     CHOICES = {"ExposureMode": ["Auto", "Manual"], "Speed": ["Slow", "Normal", "Fast"], "SyncMode": ["None", "Internal", "External"]}
 
     def __init__(self, model):
@@ -49,7 +50,7 @@ class Cr250:
         if text == "M":
             self.measured = xyY()
             return "OK:0:M:0\n"
-        if words[0] == "RM" and self.measured and func in ("xy", "Y"):
+        if words[0] == "RM" and self.measured and (func == "Y" or func == "xy" and sum(self.measured[:2]) > 0):
             x, y, Y = self.measured
             return "OK:0:%s:%s\n" % (cmd, "%.4f,%.4f" % (x, y) if func == "xy" else "%.4f" % Y)
         return "ER:1:%s:0\n" % cmd
