@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using Xunit;
 using YokozunaProbe;
 
@@ -72,6 +73,7 @@ namespace Tests
             CIExyY xyY = Read(probe);
             Assert.Equal((3333, 5000, 30f), (xyY.x4, xyY.y4, xyY.Y));
             probe.Close();
+            Read(probe, 2);
         }
 
         [Fact]
@@ -94,6 +96,9 @@ namespace Tests
             probe.setOffset(1, 2, 3);
             CIExyY xyY = Read(probe);
             Assert.Equal((3137, 3310, 103f), (xyY.x4, xyY.y4, xyY.Y));
+            var sdk = (CASDK2.CASDK2Ca200)typeof(MinoltaUsbSdk2).GetField("obj_ca200", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(probe);
+            sdk.AutoDisconnect();
+            Read(probe, 2);
             probe.Close();
         }
 

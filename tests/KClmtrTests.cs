@@ -260,6 +260,7 @@ namespace Tests
             Assert.Equal(0, probe.read(ref xyY));
             Assert.Equal((3127, 3290, 100f), (xyY.x4, xyY.y4, xyY.Y));
             probe.Close();
+            Assert.Equal(2, probe.read(ref xyY));
             Assert.False(probe.isConnected());
             Assert.False(new KleinK10("COM4", 3).isConnected());
         }

@@ -207,8 +207,8 @@ namespace YokozunaProbe
 
             if (!is_auto_connect)
             {
-                // Return codes: 0 OK, 1 not connected, 2 SDK call threw. The array above is
-                // already allocated by now.
+                // Return codes: 0 OK, 1 not connected, 2 SDK call failed or threw. The array above
+                // is already allocated by now.
                 return 1;
             }
 
@@ -221,12 +221,15 @@ namespace YokozunaProbe
                 Monitor.Enter(sync_access_probe);
                 try
                 {
-                    get_error_msg(obj_ca.Measure());
-                    get_error_msg(obj_probe.get_Lv(ref Y));
-                    // CIE（1931）x色度
-                    get_error_msg(obj_probe.get_sx(ref cieyY_x));
-                    // CIE（1931）y色度
-                    get_error_msg(obj_probe.get_sy(ref cieyY_y));
+                    if (get_error_msg(obj_ca.Measure()) != SDK2_ERR_CODE_NO_ERR
+                        || get_error_msg(obj_probe.get_Lv(ref Y)) != SDK2_ERR_CODE_NO_ERR
+                        // CIE（1931）x色度
+                        || get_error_msg(obj_probe.get_sx(ref cieyY_x)) != SDK2_ERR_CODE_NO_ERR
+                        // CIE（1931）y色度
+                        || get_error_msg(obj_probe.get_sy(ref cieyY_y)) != SDK2_ERR_CODE_NO_ERR)
+                    {
+                        return 2;
+                    }
                 }
                 catch (Exception err)
                 {
@@ -333,10 +336,9 @@ namespace YokozunaProbe
         }
 
         /// <summary>
-        /// Logs the localized text for a nonzero SDK code and never throws, so callers go on after
-        /// a failed step.
+        /// Logs the localized text for a nonzero SDK code and returns the code; it never throws.
         /// </summary>
-        private void get_error_msg(int err)
+        private int get_error_msg(int err)
         {
             if (err != 0)
             {
@@ -344,6 +346,7 @@ namespace YokozunaProbe
                 CASDK2.GlobalFunctions.CASDK2_GetLocalizedErrorMsgFromErrorCode(0, err, ref erm);
                 Console.WriteLine("CA-SDK2 error({0}): {1}", err, erm);
             }
+            return err;
         }
     }
 }

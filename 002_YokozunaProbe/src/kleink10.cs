@@ -105,8 +105,7 @@ namespace YokozunaProbe
                 // average_number, on top of the 2000 ms from getWait.
                 System.Threading.Thread.Sleep(300);
 
-                // While the port is closed the sample stays at its default values but is still
-                // counted in the average, which pulls the result toward zero instead of failing.
+                // A closed port fails the read, as a measurement error does.
                 if (k10_control.isPortOpen == true)
                 {
                     KClmtrBase.KClmtrWrapper.wMeasurement per_measure;
@@ -128,6 +127,10 @@ namespace YokozunaProbe
                         Console.WriteLine("Error:" + (int)per_measure.errorcode);
                         return 2;
                     }
+                }
+                else
+                {
+                    return 2;
                 }
             }
 

@@ -243,10 +243,10 @@ namespace YokozunaProbe
                 }
                 if (0 > ret)
                 {
-                    // On an I/O failure it returns the zero-filled result after one second, and
-                    // the caller cannot tell that apart from a real dark reading.
+                    // On an I/O failure it returns null after one second, so the caller cannot
+                    // take it for a real dark reading.
                     System.Threading.Thread.Sleep(1000);
-                    return measure_data;
+                    return null;
                 }
 
                 lock(sysnc_access_cs200)
@@ -256,7 +256,7 @@ namespace YokozunaProbe
                 if (0 > ret)
                 {
                     System.Threading.Thread.Sleep(1000);
-                    return measure_data;
+                    return null;
                 }
 
                 string receve_str = recieveDat.ToString();
@@ -485,11 +485,15 @@ namespace YokozunaProbe
             {
                 xyY_sum[i] = new CIExyY();
 
-                // The trigger result is ignored; when it fails, measureData still polls and may
-                // return zeros, which then go into the average.
+                // The trigger result is ignored; when it fails, measureData still polls and fails
+                // the read if the device does not answer.
                 cs200.measureTrigger();
 
                 xyY_sum[i] = cs200.measureData(ReadLvxyMode);
+                if (xyY_sum[i] == null)
+                {
+                    return 2;
+                }
             }
 
             // 平均算出
