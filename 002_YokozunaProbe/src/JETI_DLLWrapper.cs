@@ -460,6 +460,7 @@ namespace YokozunaProbe
                     else
                     {
                         System.Console.WriteLine("Connection failed!! type");
+                        probeDisconnect(ref dwDevice);
                         return false;
                     }
                 }
@@ -553,15 +554,15 @@ namespace YokozunaProbe
                     System.Threading.Thread.Sleep(100);
                 }
                 while (status);
+                // Taken once more, so the lock stays held from the measurement to the fetch and
+                // another caller cannot slip in between.
+                System.Threading.Monitor.Enter(sysnc_access_specbos_spectraval);
             }
             finally
             {
                 System.Threading.Monitor.Exit(sysnc_access_specbos_spectraval);
             }
 
-            // The lock is dropped and retaken, so another caller can slip in between the
-            // measurement and the fetch.
-            System.Threading.Monitor.Enter(sysnc_access_specbos_spectraval);
             try
             {
                 ret = NativeJETIDLLMethods.JETI_ChromXYZEx(dwDevice, out X, out Y, out Z);
@@ -609,7 +610,6 @@ namespace YokozunaProbe
                     if (ret != ReturnCodeList.SUCCESS)
                     {
                         System.Console.WriteLine("Measurement retuen code error!\nError code 0x{0}\n", ret);
-                        System.Threading.Monitor.Exit(sysnc_access_specbos_spectraval);
 
                         return false;
                     }
@@ -646,8 +646,7 @@ namespace YokozunaProbe
             {
                 try
                 {
-                    // Any exception from Exit, for example from the earlier explicit Exit on the
-                    // first error path, is caught and printed here.
+                    // Any exception from Exit is caught and printed here.
                     System.Threading.Monitor.Exit(sysnc_access_specbos_spectraval);
                 }
                 catch (Exception e2)
@@ -659,11 +658,10 @@ namespace YokozunaProbe
             System.Threading.Monitor.Enter(sysnc_access_specbos_spectraval);
             try
             {
-                // This return code is overwritten by the next call, so only the chromaticity
-                // result decides the outcome.
+                // Both return codes are OR-combined, so either failure fails the outcome.
                 ret = NativeJETIDLLMethods.JETI_PhotoEx(dwDevice, out Y);
 
-                ret = NativeJETIDLLMethods.JETI_ChromxyEx(dwDevice, out x, out y);
+                ret |= NativeJETIDLLMethods.JETI_ChromxyEx(dwDevice, out x, out y);
             }
             finally
             {
@@ -692,8 +690,16 @@ namespace YokozunaProbe
             byte bSyncMode = 0;
 
             // Only logs the current settings; the combined code is not returned.
-            ret |= NativeJETIDLLMethods.JETI_GetSyncFreq(dwDevice, out fSyncFreq);
-            ret |= NativeJETIDLLMethods.JETI_GetSyncMode(dwDevice, ref bSyncMode);
+            System.Threading.Monitor.Enter(sysnc_access_specbos_spectraval);
+            try
+            {
+                ret |= NativeJETIDLLMethods.JETI_GetSyncFreq(dwDevice, out fSyncFreq);
+                ret |= NativeJETIDLLMethods.JETI_GetSyncMode(dwDevice, ref bSyncMode);
+            }
+            finally
+            {
+                System.Threading.Monitor.Exit(sysnc_access_specbos_spectraval);
+            }
 
             System.Console.WriteLine("*****++++++++++ Setting SyncFreq[{0}] Mode[{1}]", fSyncFreq, bSyncMode);
 

@@ -9,8 +9,7 @@ namespace YokozunaProbe
     internal static class NativeJETIDLLMethods
     {
         /// <summary>
-        /// The core entry points take a 64-bit ulong handle or a uint index; some declarations here
-        /// pass the handle as uint instead.
+        /// The entry points take a 64-bit ulong handle or a uint index.
         /// </summary>
         [DllImport("jeti_core64.dll")]
         public static extern uint JETI_GetCoreDLLVersion(ref ushort wMajorVersion, ref ushort wMinorVersion, ref ushort wBuildNumber);
@@ -28,31 +27,31 @@ namespace YokozunaProbe
         public static extern uint JETI_CloseDevice(ulong dwDevice);
 
         [DllImport("jeti_core64.dll")]
-        public static extern uint JETI_FetchXYZ(uint dwDevice, ref float fX, ref float fY, ref float fZ);
+        public static extern uint JETI_FetchXYZ(ulong dwDevice, ref float fX, ref float fY, ref float fZ);
 
         [DllImport("jeti_core64.dll")]
-        public static extern uint JETI_FetchPhoto(uint dwDevice, out float fL);
+        public static extern uint JETI_FetchPhoto(ulong dwDevice, out float fL);
 
         [DllImport("jeti_core64.dll")]
-        public static extern uint JETI_FetchChromxy(uint dwDevice, out float fx, out float fy);
+        public static extern uint JETI_FetchChromxy(ulong dwDevice, out float fx, out float fy);
 
         [DllImport("jeti_core64.dll")]
-        public static extern uint JETI_InitMeasure(uint dwDevice);
+        public static extern uint JETI_InitMeasure(ulong dwDevice);
 
         [DllImport("jeti_core64.dll")]
-        public static extern uint JETI_MeasCompDark(uint dwDevice);
+        public static extern uint JETI_MeasCompDark(ulong dwDevice);
 
         [DllImport("jeti_core64.dll")]
-        public static extern uint JETI_MeasureStatusCore(uint dwDevice, ref bool boStatus);
+        public static extern uint JETI_MeasureStatusCore(ulong dwDevice, ref bool boStatus);
 
         [DllImport("jeti_core64.dll")]
-        public static extern uint JETI_Break(uint dwDevice);
+        public static extern uint JETI_Break(ulong dwDevice);
 
         [DllImport("jeti_core64.dll")]
-        public static extern uint JETI_Reset(uint dwDevice);
+        public static extern uint JETI_Reset(ulong dwDevice);
 
         [DllImport("jeti_core64.dll")]
-        public static extern uint JETI_HardReset(uint dwDevice);
+        public static extern uint JETI_HardReset(ulong dwDevice);
 
         [DllImport("jeti_core64.dll")]
         public static extern uint JETI_GetDeviceType(ulong dwDevice, out byte bDeviceType);
@@ -76,7 +75,7 @@ namespace YokozunaProbe
         public static extern uint JETI_GetSyncFreq(ulong dwDevice, out float fSyncFreq);
 
         [DllImport("jeti_core64.dll")]
-        public static extern uint JETI_SetDefault(uint dwDevice);
+        public static extern uint JETI_SetDefault(ulong dwDevice);
 
         [DllImport("jeti_core64.dll")]
         public static extern uint JETI_GetDeviceInfo(uint dwDeviceNum,
@@ -93,10 +92,10 @@ namespace YokozunaProbe
         public static extern uint JETI_GetNumRadioEx(ref uint dwNumDevices);
 
         [DllImport("jeti_radio_ex64.dll")]
-        public static extern uint JETI_OpenRadioEx(uint dwDeviceNum, ref uint dwDevice);
+        public static extern uint JETI_OpenRadioEx(uint dwDeviceNum, ref ulong dwDevice);
 
         [DllImport("jeti_radio_ex64.dll")]
-        public static extern uint JETI_CloseRadioEx(uint dwDevice);
+        public static extern uint JETI_CloseRadioEx(ulong dwDevice);
 
         /// <summary>
         /// The integration time is a float despite the dw prefix. measuredDataXYZ passes 0.0 here.
@@ -116,14 +115,13 @@ namespace YokozunaProbe
 
 
         /// <summary>
-        /// Declared with a uint handle and a single float output, while the ...Ex calls used above
-        /// take a ulong handle.
+        /// Fills fSprad with one value per wavelength step from dwBeg to dwEnd.
         /// </summary>
         [DllImport("jeti_radio_ex64.dll")]
-        public static extern uint JETI_SpecRadEx(uint dwDevice, uint dwBeg, uint dwEnd, out float fSprad);
+        public static extern uint JETI_SpecRadEx(ulong dwDevice, uint dwBeg, uint dwEnd, [Out] float[] fSprad);
 
         [DllImport("jeti_radio_ex64.dll")]
-        public static extern uint JETI_RadioEx(uint dwDevice, uint dwBeg, uint dwEnd, out float fRadio);
+        public static extern uint JETI_RadioEx(ulong dwDevice, uint dwBeg, uint dwEnd, out float fRadio);
 
         [DllImport("jeti_radio_ex64.dll")]
         public static extern uint JETI_PhotoEx(ulong dwDevice, out float fPhoto);
@@ -135,10 +133,10 @@ namespace YokozunaProbe
         public static extern uint JETI_ChromXYZEx(ulong dwDevice, out float fX, out float fY, out float fZ);
 
         [DllImport("jeti_radio_ex64.dll")]
-        public static extern uint JETI_CCTEx(uint dwDevice, uint dwBeg, uint dwEnd, ref uint dwCCT);
+        public static extern uint JETI_CCTEx(ulong dwDevice, uint dwBeg, uint dwEnd, ref uint dwCCT);
 
         [DllImport("jeti_radio_ex64.dll")]
-        public static extern uint JETI_CRIEx(uint dwDevice, uint dwCCT, out float fCRI);
+        public static extern uint JETI_CRIEx(ulong dwDevice, uint dwCCT, out float fCRI);
 
     }
 }
