@@ -56,7 +56,7 @@ namespace YokozunaProbe
 
         public void Close()
         {
-
+            eyeone.Close();
         }
 
         public int getWait()

@@ -419,8 +419,7 @@ namespace YokozunaProbe
                 else
                 {
                     //comport communication can't access 
-                    is_connect = false;
-                    is_open = false;
+                    ForceClose();
                 }
             }
             return is_connect;

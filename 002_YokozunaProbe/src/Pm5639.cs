@@ -261,7 +261,7 @@ namespace YokozunaProbe
                 // Consumes one line as the only liveness check. A timeout or closed port marks the
                 // probe lost and closed.
                 ret = readMessage(out recv_message);
-                if (!ret)
+                if (!ret || recv_message == null)
                 {
                     //comport communication can't access 
                     is_connect = false;
