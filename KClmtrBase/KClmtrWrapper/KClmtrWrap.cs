@@ -423,17 +423,9 @@ namespace KClmtrBase.KClmtrWrapper
 		}
 
 		[HandleProcessCorruptedStateExceptions]
-		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected virtual void Dispose(bool disposing)
 		{
-			// Both branches release the native object the same way.
-			if (A_0)
-			{
-				this.dtor_impl();
-			}
-			else
-			{
-				this.dtor_impl();
-			}
+			this.dtor_impl();
 		}
 
 		public void Dispose()

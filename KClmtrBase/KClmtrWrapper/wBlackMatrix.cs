@@ -1,7 +1,6 @@
 using KClmtrBase.KClmtrNative;
 using System;
 using System.Runtime.ExceptionServices;
-using System.Runtime.InteropServices;
 
 namespace KClmtrBase.KClmtrWrapper
 {
@@ -53,9 +52,9 @@ namespace KClmtrBase.KClmtrWrapper
 		}
 
 		[HandleProcessCorruptedStateExceptions]
-		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected virtual void Dispose(bool disposing)
 		{
-			if (A_0)
+			if (disposing)
 			{
 				NativeMethods.delete((void*)this.blackMatrix, 160UL);
 			}

@@ -1,7 +1,6 @@
 using KClmtrBase.KClmtrNative;
 using System;
 using System.Runtime.ExceptionServices;
-using System.Runtime.InteropServices;
 
 namespace KClmtrBase.KClmtrWrapper
 {
@@ -55,16 +54,9 @@ namespace KClmtrBase.KClmtrWrapper
 		}
 
 		[HandleProcessCorruptedStateExceptions]
-		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected virtual void Dispose(bool disposing)
 		{
-			if (A_0)
-			{
-				this.dtor_impl();
-			}
-			else
-			{
-				this.dtor_impl();
-			}
+			this.dtor_impl();
 		}
 
 		public void Dispose()

@@ -1,7 +1,6 @@
 using KClmtrBase.KClmtrNative;
 using System;
 using System.Runtime.ExceptionServices;
-using System.Runtime.InteropServices;
 
 namespace KClmtrBase.KClmtrWrapper
 {
@@ -136,17 +135,9 @@ namespace KClmtrBase.KClmtrWrapper
 		}
 
 		[HandleProcessCorruptedStateExceptions]
-		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected virtual void Dispose(bool disposing)
 		{
-			// Explicit disposal and the false branch run the same teardown.
-			if (A_0)
-			{
-				this.dtor_impl();
-			}
-			else
-			{
-				this.dtor_impl();
-			}
+			this.dtor_impl();
 		}
 
 		public void Dispose()

@@ -1,7 +1,6 @@
 using KClmtrBase.KClmtrNative;
 using System;
 using System.Runtime.ExceptionServices;
-using System.Runtime.InteropServices;
 
 namespace KClmtrBase.KClmtrWrapper
 {
@@ -184,17 +183,9 @@ namespace KClmtrBase.KClmtrWrapper
 		}
 
 		[HandleProcessCorruptedStateExceptions]
-		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected virtual void Dispose(bool disposing)
 		{
-			// Both branches tear down the same way.
-			if (A_0)
-			{
-				this.__dtor();
-			}
-			else
-			{
-				this.__dtor();
-			}
+			this.__dtor();
 		}
 
 		public void Dispose()

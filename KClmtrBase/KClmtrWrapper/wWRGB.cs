@@ -1,7 +1,6 @@
 using KClmtrBase.KClmtrNative;
 using System;
 using System.Runtime.ExceptionServices;
-using System.Runtime.InteropServices;
 
 namespace KClmtrBase.KClmtrWrapper
 {
@@ -90,9 +89,9 @@ namespace KClmtrBase.KClmtrWrapper
 		}
 
 		[HandleProcessCorruptedStateExceptions]
-		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected virtual void Dispose(bool disposing)
 		{
-			if (A_0)
+			if (disposing)
 			{
 				NativeMethods.delete((void*)this.wrgb, 96UL);
 			}
