@@ -91,7 +91,7 @@ namespace KClmtrBase.KClmtrWrapper
 			if (ptr != null)
 			{
 				NativeMethods.SubClass_dtor(ptr);
-				NativeMethods.delete((void*)ptr, 6200UL);
+				NativeMethods.delete(ptr, 6200UL);
 				this._kclmtr = null;
 			}
 		}

@@ -123,7 +123,7 @@ namespace KClmtrBase.KClmtrWrapper
 				// _kclmtr null.
 				if (!flag)
 				{
-					NativeMethods.delete((void*)ptr, 6200UL);
+					NativeMethods.delete(ptr, 6200UL);
 				}
 			}
 			// The SubClass is used through its KClmtr view. The cast depends on that part starting

@@ -35,7 +35,7 @@ namespace KClmtrBase.KClmtrWrapper
 				// blackMatrix null.
 				if (!flag)
 				{
-					NativeMethods.delete((void*)ptr, 160UL);
+					NativeMethods.delete(ptr, 160UL);
 				}
 			}
 			this.blackMatrix = ptr2;
@@ -43,12 +43,12 @@ namespace KClmtrBase.KClmtrWrapper
 
 		private void __dtor()
 		{
-			NativeMethods.delete((void*)this.blackMatrix, 160UL);
+			NativeMethods.delete(this.blackMatrix, 160UL);
 		}
 
 		private void dtor_impl()
 		{
-			NativeMethods.delete((void*)this.blackMatrix, 160UL);
+			NativeMethods.delete(this.blackMatrix, 160UL);
 		}
 
 		[HandleProcessCorruptedStateExceptions]
@@ -56,7 +56,7 @@ namespace KClmtrBase.KClmtrWrapper
 		{
 			if (disposing)
 			{
-				NativeMethods.delete((void*)this.blackMatrix, 160UL);
+				NativeMethods.delete(this.blackMatrix, 160UL);
 			}
 			else
 			{

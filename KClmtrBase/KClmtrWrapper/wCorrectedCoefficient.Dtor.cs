@@ -10,7 +10,7 @@ namespace KClmtrBase.KClmtrWrapper
 			if (ptr != null)
 			{
 				NativeMethods.CorrectedCoefficient_dtor(ptr);
-				NativeMethods.delete((void*)ptr, 40UL);
+				NativeMethods.delete(ptr, 40UL);
 				this.coeff = null;
 			}
 		}

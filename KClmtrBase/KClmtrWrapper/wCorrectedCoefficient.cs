@@ -42,7 +42,7 @@ namespace KClmtrBase.KClmtrWrapper
 				// Freed only when CorrectedCoefficient_ctor throws.
 				if (!flag)
 				{
-					NativeMethods.delete((void*)ptr, 40UL);
+					NativeMethods.delete(ptr, 40UL);
 				}
 			}
 			this.coeff = ptr2;

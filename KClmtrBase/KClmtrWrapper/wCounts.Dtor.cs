@@ -10,7 +10,7 @@ namespace KClmtrBase.KClmtrWrapper
 			// counts is null when allocation failed or after an earlier disposal.
 			if (ptr != null)
 			{
-				NativeMethods.delete((void*)ptr, 48UL);
+				NativeMethods.delete(ptr, 48UL);
 				this.counts = null;
 			}
 		}

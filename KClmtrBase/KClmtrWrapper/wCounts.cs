@@ -95,7 +95,7 @@ namespace KClmtrBase.KClmtrWrapper
 				// counts null.
 				if (!flag)
 				{
-					NativeMethods.delete((void*)ptr, 48UL);
+					NativeMethods.delete(ptr, 48UL);
 				}
 			}
 			this.counts = ptr2;
@@ -123,7 +123,7 @@ namespace KClmtrBase.KClmtrWrapper
 			{
 				if (!flag)
 				{
-					NativeMethods.delete((void*)ptr, 48UL);
+					NativeMethods.delete(ptr, 48UL);
 				}
 			}
 			this.counts = ptr2;

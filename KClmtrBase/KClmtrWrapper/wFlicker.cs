@@ -131,7 +131,7 @@ namespace KClmtrBase.KClmtrWrapper
 				// freed. A null allocation leaves f null.
 				if (!flag)
 				{
-					NativeMethods.delete((void*)ptr, 192UL);
+					NativeMethods.delete(ptr, 192UL);
 				}
 			}
 			this.f = ptr2;
@@ -159,7 +159,7 @@ namespace KClmtrBase.KClmtrWrapper
 			{
 				if (!flag)
 				{
-					NativeMethods.delete((void*)ptr, 192UL);
+					NativeMethods.delete(ptr, 192UL);
 				}
 			}
 			this.f = ptr2;
@@ -177,7 +177,7 @@ namespace KClmtrBase.KClmtrWrapper
 			if (ptr != null)
 			{
 				NativeMethods.Flicker_dtor(ptr);
-				NativeMethods.delete((void*)ptr, 192UL);
+				NativeMethods.delete(ptr, 192UL);
 				this.f = null;
 			}
 		}

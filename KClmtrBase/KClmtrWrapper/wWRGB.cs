@@ -13,7 +13,7 @@ namespace KClmtrBase.KClmtrWrapper
 
 		private void __dtor()
 		{
-			NativeMethods.delete((void*)this.wrgb, 96UL);
+			NativeMethods.delete(this.wrgb, 96UL);
 		}
 
 		public wWRGB(WRGB* WRGB)
@@ -38,7 +38,7 @@ namespace KClmtrBase.KClmtrWrapper
 			{
 				if (!flag)
 				{
-					NativeMethods.delete((void*)ptr, 96UL);
+					NativeMethods.delete(ptr, 96UL);
 				}
 			}
 			this.wrgb = ptr2;
@@ -67,7 +67,7 @@ namespace KClmtrBase.KClmtrWrapper
 				// The raw block is freed only if WRGB_ctor throws.
 				if (!flag)
 				{
-					NativeMethods.delete((void*)ptr, 96UL);
+					NativeMethods.delete(ptr, 96UL);
 				}
 			}
 			this.wrgb = ptr2;
@@ -85,7 +85,7 @@ namespace KClmtrBase.KClmtrWrapper
 
 		private void dtor_impl()
 		{
-			NativeMethods.delete((void*)this.wrgb, 96UL);
+			NativeMethods.delete(this.wrgb, 96UL);
 		}
 
 		[HandleProcessCorruptedStateExceptions]
@@ -93,7 +93,7 @@ namespace KClmtrBase.KClmtrWrapper
 		{
 			if (disposing)
 			{
-				NativeMethods.delete((void*)this.wrgb, 96UL);
+				NativeMethods.delete(this.wrgb, 96UL);
 			}
 			else
 			{
