@@ -102,33 +102,23 @@ namespace KClmtrBase.KClmtrWrapper
 			DelFlicker flicker = this.flicker = new DelFlicker(printFlicker);
 			DelCounts counts = this.counts = new DelCounts(printCounts);
 			SubClass* ptr = (SubClass*)NativeMethods.@new(6200UL);
-			bool flag = false;
-			SubClass* ptr2;
+			bool constructed = false;
 			try
 			{
-				if (ptr != null)
-				{
-					ptr2 = NativeMethods.SubClass_ctor(ptr, measure, flicker, counts);
-					flag = true;
-				}
-				else
-				{
-					ptr2 = null;
-					flag = true;
-				}
+				// The SubClass is used through its KClmtr view. The cast depends on that part
+				// starting at the same address.
+				this._kclmtr = (KClmtr*)(ptr != null ? NativeMethods.SubClass_ctor(ptr, measure, flicker, counts) : null);
+				constructed = true;
 			}
 			finally
 			{
 				// The raw block is freed only if SubClass_ctor throws. A null allocation leaves
 				// _kclmtr null.
-				if (!flag)
+				if (!constructed)
 				{
 					NativeMethods.delete(ptr, 6200UL);
 				}
 			}
-			// The SubClass is used through its KClmtr view. The cast depends on that part starting
-			// at the same address.
-			this._kclmtr = (KClmtr*)ptr2;
 		}
 
 		private void __dtor()

@@ -14,31 +14,21 @@ namespace KClmtrBase.KClmtrWrapper
 		public wBlackMatrix()
 		{
 			BlackMatrix* ptr = (BlackMatrix*)NativeMethods.@new(160UL);
-			bool flag = false;
-			BlackMatrix* ptr2;
+			bool constructed = false;
 			try
 			{
-				if (ptr != null)
-				{
-					ptr2 = NativeMethods.BlackMatrix_ctor(ptr);
-					flag = true;
-				}
-				else
-				{
-					ptr2 = null;
-					flag = true;
-				}
+				this.blackMatrix = ptr != null ? NativeMethods.BlackMatrix_ctor(ptr) : null;
+				constructed = true;
 			}
 			finally
 			{
 				// The raw block is freed only if BlackMatrix_ctor throws. A null allocation leaves
 				// blackMatrix null.
-				if (!flag)
+				if (!constructed)
 				{
 					NativeMethods.delete(ptr, 160UL);
 				}
 			}
-			this.blackMatrix = ptr2;
 		}
 
 		private void __dtor()

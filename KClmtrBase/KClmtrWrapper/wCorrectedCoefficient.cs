@@ -22,30 +22,20 @@ namespace KClmtrBase.KClmtrWrapper
 		{
 			// The 40 bytes here must match the size used when the object is deleted.
 			CorrectedCoefficient* ptr = (CorrectedCoefficient*)NativeMethods.@new(40UL);
-			bool flag = false;
-			CorrectedCoefficient* ptr2;
+			bool constructed = false;
 			try
 			{
-				if (ptr != null)
-				{
-					ptr2 = NativeMethods.CorrectedCoefficient_ctor(ptr);
-					flag = true;
-				}
-				else
-				{
-					ptr2 = null;
-					flag = true;
-				}
+				this.coeff = ptr != null ? NativeMethods.CorrectedCoefficient_ctor(ptr) : null;
+				constructed = true;
 			}
 			finally
 			{
 				// Freed only when CorrectedCoefficient_ctor throws.
-				if (!flag)
+				if (!constructed)
 				{
 					NativeMethods.delete(ptr, 40UL);
 				}
 			}
-			this.coeff = ptr2;
 		}
 
 		private void __dtor()

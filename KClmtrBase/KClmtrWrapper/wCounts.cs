@@ -74,59 +74,39 @@ namespace KClmtrBase.KClmtrWrapper
 		public wCounts(Counts* other)
 		{
 			Counts* ptr = (Counts*)NativeMethods.@new(48UL);
-			bool flag = false;
-			Counts* ptr2;
+			bool constructed = false;
 			try
 			{
-				if (ptr != null)
-				{
-					ptr2 = NativeMethods.Counts_ctor(ptr, other);
-					flag = true;
-				}
-				else
-				{
-					ptr2 = null;
-					flag = true;
-				}
+				this.counts = ptr != null ? NativeMethods.Counts_ctor(ptr, other) : null;
+				constructed = true;
 			}
 			finally
 			{
 				// The raw block is freed only when Counts_ctor throws. A null allocation leaves
 				// counts null.
-				if (!flag)
+				if (!constructed)
 				{
 					NativeMethods.delete(ptr, 48UL);
 				}
 			}
-			this.counts = ptr2;
 		}
 
 		public wCounts()
 		{
 			Counts* ptr = (Counts*)NativeMethods.@new(48UL);
-			bool flag = false;
-			Counts* ptr2;
+			bool constructed = false;
 			try
 			{
-				if (ptr != null)
-				{
-					ptr2 = NativeMethods.Counts_ctor(ptr);
-					flag = true;
-				}
-				else
-				{
-					ptr2 = null;
-					flag = true;
-				}
+				this.counts = ptr != null ? NativeMethods.Counts_ctor(ptr) : null;
+				constructed = true;
 			}
 			finally
 			{
-				if (!flag)
+				if (!constructed)
 				{
 					NativeMethods.delete(ptr, 48UL);
 				}
 			}
-			this.counts = ptr2;
 		}
 
 		private void __dtor()

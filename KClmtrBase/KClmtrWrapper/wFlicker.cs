@@ -110,59 +110,39 @@ namespace KClmtrBase.KClmtrWrapper
 		{
 			// This byte count must equal the one passed to delete in dtor_impl.
 			Flicker* ptr = (Flicker*)NativeMethods.@new(192UL);
-			bool flag = false;
-			Flicker* ptr2;
+			bool constructed = false;
 			try
 			{
-				if (ptr != null)
-				{
-					ptr2 = NativeMethods.Flicker_ctor(ptr, flicker);
-					flag = true;
-				}
-				else
-				{
-					ptr2 = null;
-					flag = true;
-				}
+				this.f = ptr != null ? NativeMethods.Flicker_ctor(ptr, flicker) : null;
+				constructed = true;
 			}
 			finally
 			{
-				// The flag stays false only if Flicker_ctor throws, and only then is the raw block
+				// constructed stays false only if Flicker_ctor throws, and only then is the raw block
 				// freed. A null allocation leaves f null.
-				if (!flag)
+				if (!constructed)
 				{
 					NativeMethods.delete(ptr, 192UL);
 				}
 			}
-			this.f = ptr2;
 		}
 
 		public wFlicker()
 		{
 			Flicker* ptr = (Flicker*)NativeMethods.@new(192UL);
-			bool flag = false;
-			Flicker* ptr2;
+			bool constructed = false;
 			try
 			{
-				if (ptr != null)
-				{
-					ptr2 = NativeMethods.Flicker_ctor(ptr);
-					flag = true;
-				}
-				else
-				{
-					ptr2 = null;
-					flag = true;
-				}
+				this.f = ptr != null ? NativeMethods.Flicker_ctor(ptr) : null;
+				constructed = true;
 			}
 			finally
 			{
-				if (!flag)
+				if (!constructed)
 				{
 					NativeMethods.delete(ptr, 192UL);
 				}
 			}
-			this.f = ptr2;
 		}
 
 		private void __dtor()

@@ -19,58 +19,38 @@ namespace KClmtrBase.KClmtrWrapper
 		public wWRGB(WRGB* WRGB)
 		{
 			WRGB* ptr = (WRGB*)NativeMethods.@new(96UL);
-			bool flag = false;
-			WRGB* ptr2;
+			bool constructed = false;
 			try
 			{
-				if (ptr != null)
-				{
-					ptr2 = NativeMethods.WRGB_ctor(ptr, WRGB);
-					flag = true;
-				}
-				else
-				{
-					ptr2 = null;
-					flag = true;
-				}
+				this.wrgb = ptr != null ? NativeMethods.WRGB_ctor(ptr, WRGB) : null;
+				constructed = true;
 			}
 			finally
 			{
-				if (!flag)
+				if (!constructed)
 				{
 					NativeMethods.delete(ptr, 96UL);
 				}
 			}
-			this.wrgb = ptr2;
 		}
 
 		public wWRGB()
 		{
 			WRGB* ptr = (WRGB*)NativeMethods.@new(96UL);
-			bool flag = false;
-			WRGB* ptr2;
+			bool constructed = false;
 			try
 			{
-				if (ptr != null)
-				{
-					ptr2 = NativeMethods.WRGB_ctor(ptr);
-					flag = true;
-				}
-				else
-				{
-					ptr2 = null;
-					flag = true;
-				}
+				this.wrgb = ptr != null ? NativeMethods.WRGB_ctor(ptr) : null;
+				constructed = true;
 			}
 			finally
 			{
 				// The raw block is freed only if WRGB_ctor throws.
-				if (!flag)
+				if (!constructed)
 				{
 					NativeMethods.delete(ptr, 96UL);
 				}
 			}
-			this.wrgb = ptr2;
 		}
 
 		/// <summary>
