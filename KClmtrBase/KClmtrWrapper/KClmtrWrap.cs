@@ -45,11 +45,11 @@ namespace KClmtrBase.KClmtrWrapper
 		}
 
 		[SpecialName]
-		protected void raise_measureEvent(object value0, MeasureEventArgs value1)
+		protected void raise_measureEvent(object sender, MeasureEventArgs e)
 		{
 			// The field is read once, so an unsubscribe racing with the raise cannot cause a null
 			// call. With no subscribers this does nothing.
-			this.measureEventHandler?.Invoke(value0, value1);
+			this.measureEventHandler?.Invoke(sender, e);
 		}
 
 		public event EventHandler<FlickerEventArgs> flickerEvent
@@ -67,9 +67,9 @@ namespace KClmtrBase.KClmtrWrapper
 		}
 
 		[SpecialName]
-		protected void raise_flickerEvent(object value0, FlickerEventArgs value1)
+		protected void raise_flickerEvent(object sender, FlickerEventArgs e)
 		{
-			this.flickerEventHandler?.Invoke(value0, value1);
+			this.flickerEventHandler?.Invoke(sender, e);
 		}
 
 		public event EventHandler<CountsEventArgs> CountsEvent
@@ -87,9 +87,9 @@ namespace KClmtrBase.KClmtrWrapper
 		}
 
 		[SpecialName]
-		protected void raise_CountsEvent(object value0, CountsEventArgs value1)
+		protected void raise_CountsEvent(object sender, CountsEventArgs e)
 		{
-			this.countsEventHandler?.Invoke(value0, value1);
+			this.countsEventHandler?.Invoke(sender, e);
 		}
 
 		/// <summary>
