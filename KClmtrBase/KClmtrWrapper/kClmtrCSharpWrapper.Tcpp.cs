@@ -35,77 +35,77 @@ namespace KClmtrBase
 
         public unsafe partial class wMatrixFloat
         {
-            static MatrixFloat* TcppNew_1(uint row, uint col)
+            static MatrixFloat* TcppNew(uint row, uint col)
             {
                 return NativeMethods.MatrixFloat_ctor((MatrixFloat*)NativeMethods.@new((ulong)sizeof(MatrixFloat)), row, col);
             }
 
-            static MatrixFloat* TcppNew_1(MatrixFloat* v)
+            static MatrixFloat* TcppNew(MatrixFloat* v)
             {
                 return NativeMethods.MatrixFloat_ctor((MatrixFloat*)NativeMethods.@new((ulong)sizeof(MatrixFloat)), v);
             }
 
-            static MatrixFloat* TcppNew_1()
+            static MatrixFloat* TcppNew()
             {
-                return TcppNew_1(0, 0);
+                return TcppNew(0, 0);
             }
 
-            static uint TcppRow_1(MatrixFloat* m) { return m->rows; }
+            static uint TcppRow(MatrixFloat* m) { return m->rows; }
 
-            static uint TcppColumn_1(MatrixFloat* m) { return m->columns; }
+            static uint TcppColumn(MatrixFloat* m) { return m->columns; }
 
-            static void TcppInitializeV_1(MatrixFloat* m, uint row, uint columns) { NativeMethods.MatrixFloat_initializeV(m, row, columns); }
+            static void TcppInitializeV(MatrixFloat* m, uint row, uint columns) { NativeMethods.MatrixFloat_initializeV(m, row, columns); }
 
-            static void TcppDelete_1(MatrixFloat* m) { NativeMethods.MatrixFloat_dtor(m); }
+            static void TcppDelete(MatrixFloat* m) { NativeMethods.MatrixFloat_dtor(m); }
 
-            static void TcppDispose_1(MatrixFloat* m) { NativeMethods.delete(m, (ulong)sizeof(MatrixFloat)); }
+            static void TcppDispose(MatrixFloat* m) { NativeMethods.delete(m, (ulong)sizeof(MatrixFloat)); }
         }
 
         public unsafe partial class wMatrixInt
         {
-            static MatrixInt* TcppNew_2(uint row, uint col)
+            static MatrixInt* TcppNew(uint row, uint col)
             {
                 return NativeMethods.MatrixInt_ctor((MatrixInt*)NativeMethods.@new((ulong)sizeof(MatrixInt)), row, col);
             }
 
-            static MatrixInt* TcppNew_2(MatrixInt* v)
+            static MatrixInt* TcppNew(MatrixInt* v)
             {
                 return NativeMethods.MatrixInt_ctor((MatrixInt*)NativeMethods.@new((ulong)sizeof(MatrixInt)), v);
             }
 
-            static MatrixInt* TcppNew_2()
+            static MatrixInt* TcppNew()
             {
-                return TcppNew_2(0, 0);
+                return TcppNew(0, 0);
             }
 
-            static uint TcppRow_2(MatrixInt* m) { return m->rows; }
+            static uint TcppRow(MatrixInt* m) { return m->rows; }
 
-            static uint TcppColumn_2(MatrixInt* m) { return m->columns; }
+            static uint TcppColumn(MatrixInt* m) { return m->columns; }
 
-            static void TcppInitializeV_2(MatrixInt* m, uint row, uint columns) { NativeMethods.MatrixInt_initializeV(m, row, columns); }
+            static void TcppInitializeV(MatrixInt* m, uint row, uint columns) { NativeMethods.MatrixInt_initializeV(m, row, columns); }
 
-            static void TcppDelete_2(MatrixInt* m) { NativeMethods.MatrixInt_dtor(m); }
+            static void TcppDelete(MatrixInt* m) { NativeMethods.MatrixInt_dtor(m); }
 
-            static void TcppDispose_2(MatrixInt* m) { NativeMethods.delete(m, (ulong)sizeof(MatrixInt)); }
+            static void TcppDispose(MatrixInt* m) { NativeMethods.delete(m, (ulong)sizeof(MatrixInt)); }
         }
 
         public unsafe partial class wGamutSpec
         {
-            static GamutSpec* TcppNew_3(double redX, double redY, double greenX, double greenY, double blueX, double blueY, double whiteX, double whiteY, double whiteBigY)
+            static GamutSpec* TcppNew(double redX, double redY, double greenX, double greenY, double blueX, double blueY, double whiteX, double whiteY, double whiteBigY)
             {
-                GamutSpec* p = TcppNew_3();
+                GamutSpec* p = TcppNew();
                 *p = new GamutSpec { redX = redX, redY = redY, greenX = greenX, greenY = greenY, blueX = blueX, blueY = blueY, whiteX = whiteX, whiteY = whiteY, whiteBigY = whiteBigY };
                 return p;
             }
 
-            static GamutSpec* TcppNew_3(GamutSpec* _gs)
+            static GamutSpec* TcppNew(GamutSpec* _gs)
             {
-                GamutSpec* p = TcppNew_3();
+                GamutSpec* p = TcppNew();
                 *p = *_gs;
                 return p;
             }
 
-            static GamutSpec* TcppNew_3()
+            static GamutSpec* TcppNew()
             {
                 return NativeMethods.GamutSpec_ctor((GamutSpec*)NativeMethods.@new((ulong)sizeof(GamutSpec)));
             }
@@ -199,19 +199,19 @@ namespace KClmtrBase
                 return new wMeasurement(&m);
             }
 
-            static Measurement* TcppNew_4(Measurement* measurement)
+            static Measurement* TcppNew(Measurement* measurement)
             {
-                Measurement* p = TcppNew_4();
+                Measurement* p = TcppNew();
                 *p = *measurement;
                 return p;
             }
 
-            static Measurement* TcppNew_4()
+            static Measurement* TcppNew()
             {
                 return (Measurement*)NativeMethods.@new((ulong)sizeof(Measurement));
             }
 
-            static void TcppDelete_4(Measurement* m, uint flags)
+            static void TcppDelete(Measurement* m, uint flags)
             {
                 // Flag bit 0: free the memory as well as destroying the object.
                 if ((flags & 1u) != 0)
@@ -264,21 +264,21 @@ namespace KClmtrBase
 
         public unsafe partial class wFlickerSetting
         {
-            static FlickerSetting* TcppNew_5(FlickerSetting* s)
+            static FlickerSetting* TcppNew(FlickerSetting* s)
             {
                 return NativeMethods.FlickerSetting_ctor((FlickerSetting*)NativeMethods.@new((ulong)sizeof(FlickerSetting)), s);
             }
 
-            static FlickerSetting* TcppNew_5()
+            static FlickerSetting* TcppNew()
             {
                 return NativeMethods.FlickerSetting_ctor((FlickerSetting*)NativeMethods.@new((ulong)sizeof(FlickerSetting)));
             }
 
-            static void TcppDelete_5(FlickerSetting* s) { }
+            static void TcppDelete(FlickerSetting* s) { }
 
-            static void TcppDispose_5(FlickerSetting* s) { NativeMethods.delete(s, (ulong)sizeof(FlickerSetting)); }
+            static void TcppDispose(FlickerSetting* s) { NativeMethods.delete(s, (ulong)sizeof(FlickerSetting)); }
 
-            static void TcppDelete_6(FlickerSetting.Range* r, uint size) { NativeMethods.delete(r, size); }
+            static void TcppDelete(FlickerSetting.Range* r, uint size) { NativeMethods.delete(r, size); }
 
             public unsafe partial class wRange
             {
@@ -294,14 +294,14 @@ namespace KClmtrBase
 
             public unsafe partial class wRangeCorrecionArray
             {
-                static FlickerSetting.RangeCorrecionArray* TcppNew_7(FlickerSetting.RangeCorrecionArray* cArr)
+                static FlickerSetting.RangeCorrecionArray* TcppNew(FlickerSetting.RangeCorrecionArray* cArr)
                 {
-                    FlickerSetting.RangeCorrecionArray* p = TcppNew_7();
+                    FlickerSetting.RangeCorrecionArray* p = TcppNew();
                     *p = *cArr;
                     return p;
                 }
 
-                static FlickerSetting.RangeCorrecionArray* TcppNew_7()
+                static FlickerSetting.RangeCorrecionArray* TcppNew()
                 {
                     return NativeMethods.RangeCorrecionArray_ctor((FlickerSetting.RangeCorrecionArray*)NativeMethods.@new((ulong)sizeof(FlickerSetting.RangeCorrecionArray)));
                 }

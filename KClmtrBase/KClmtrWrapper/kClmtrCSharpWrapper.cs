@@ -137,7 +137,7 @@ namespace KClmtrBase
         {
 			/// <summary>
 			/// Same ownership, null-after-release rule and release order as wMatrixDouble, using
-			/// the _1 native calls.
+			/// its own native calls on a MatrixFloat.
 			/// </summary>
 			unsafe KClmtrBase.KClmtrNative.MatrixFloat* matrix;
 
@@ -145,20 +145,20 @@ namespace KClmtrBase
             public unsafe wMatrixFloat(uint row, uint col)
             {
 
-				matrix = TcppNew_1(row, col);
+				matrix = TcppNew(row, col);
             }
 
             public unsafe wMatrixFloat(KClmtrBase.KClmtrNative.MatrixFloat* v)
             {
 
-				matrix = TcppNew_1(v);
+				matrix = TcppNew(v);
             }
 
 
             public unsafe wMatrixFloat()
             {
 
-				matrix = TcppNew_1();
+				matrix = TcppNew();
             }
 
 			void _wMatrixFloat()
@@ -175,7 +175,7 @@ namespace KClmtrBase
             {
                 get
                 {
-                    return TcppRow_1(matrix);
+                    return TcppRow(matrix);
                 }
             }
 
@@ -183,14 +183,14 @@ namespace KClmtrBase
             {
                 get
                 {
-                    return TcppColumn_1(matrix);
+                    return TcppColumn(matrix);
                 }
             }
 
             public unsafe void initializeV(uint row, uint columns)
             {
 
-                TcppInitializeV_1(matrix, row, columns);
+                TcppInitializeV(matrix, row, columns);
             }
 
 			private unsafe void Disposes()
@@ -199,8 +199,8 @@ namespace KClmtrBase
 				KClmtrBase.KClmtrNative.MatrixFloat* ptr = matrix;
 				if (ptr != null)
 				{
-					TcppDelete_1(ptr);
-					TcppDispose_1(ptr);
+					TcppDelete(ptr);
+					TcppDispose(ptr);
 					matrix = null;
 
 				}
@@ -234,7 +234,7 @@ namespace KClmtrBase
         {
 			/// <summary>
 			/// Same ownership, null-after-release rule and release order as wMatrixDouble, using
-			/// the _2 native calls.
+			/// its own native calls on a MatrixInt.
 			/// </summary>
 			unsafe KClmtrBase.KClmtrNative.MatrixInt* matrix;
 
@@ -242,20 +242,20 @@ namespace KClmtrBase
             public unsafe wMatrixInt(uint row, uint col)
             {
 
-				matrix = TcppNew_2(row, col);
+				matrix = TcppNew(row, col);
             }
 
             public unsafe wMatrixInt(KClmtrBase.KClmtrNative.MatrixInt* v)
             {
 
-				matrix = TcppNew_2(v);
+				matrix = TcppNew(v);
             }
 
 
             public unsafe wMatrixInt()
             {
 
-				matrix = TcppNew_2();
+				matrix = TcppNew();
             }
 
 			void _wMatrixInt()
@@ -272,7 +272,7 @@ namespace KClmtrBase
             {
                 get
                 {
-                    return TcppRow_2(matrix);
+                    return TcppRow(matrix);
                 }
             }
 
@@ -280,14 +280,14 @@ namespace KClmtrBase
             {
                 get
                 {
-                    return TcppColumn_2(matrix);
+                    return TcppColumn(matrix);
                 }
             }
 
             public unsafe void initializeV(uint row, uint columns)
             {
 
-                TcppInitializeV_2(matrix, row, columns);
+                TcppInitializeV(matrix, row, columns);
             }
 
 			private unsafe void Disposes()
@@ -296,8 +296,8 @@ namespace KClmtrBase
 				KClmtrBase.KClmtrNative.MatrixInt* ptr = matrix;
 				if (ptr != null)
 				{
-					TcppDelete_2(ptr);
-					TcppDispose_2(ptr);
+					TcppDelete(ptr);
+					TcppDispose(ptr);
 					matrix = null;
 
 				}
@@ -330,7 +330,7 @@ namespace KClmtrBase
         {
 			/// <summary>
 			/// Native gamut definition owned by this wrapper. Every constructor sets it from
-			/// TcppNew_3.
+			/// TcppNew.
 			/// </summary>
 			unsafe KClmtrBase.KClmtrNative.GamutSpec* gs;
 
@@ -353,7 +353,7 @@ namespace KClmtrBase
             public unsafe wGamutSpec(double redX, double redY, double greenX, double greenY, double blueX, double blueY, double whiteX, double whiteY, double whiteBigY)
             {
 
-				gs = TcppNew_3(redX, redY, greenX, greenY, blueX, blueY, whiteX, whiteY, whiteBigY);
+				gs = TcppNew(redX, redY, greenX, greenY, blueX, blueY, whiteX, whiteY, whiteBigY);
             }
 
 
@@ -361,7 +361,7 @@ namespace KClmtrBase
             public unsafe wGamutSpec(KClmtrBase.KClmtrNative.GamutSpec* _gs)
             {
 
-				gs = TcppNew_3(_gs);
+				gs = TcppNew(_gs);
             }
 
 
@@ -370,7 +370,7 @@ namespace KClmtrBase
             public unsafe wGamutSpec()
             {
 
-				gs = TcppNew_3();
+				gs = TcppNew();
             }
 
 
@@ -790,14 +790,14 @@ namespace KClmtrBase
             public unsafe wMeasurement(wMeasurement _m)
             {
 
-				m = TcppNew_4(_m.m);
+				m = TcppNew(_m.m);
 			}
 
 
 			public unsafe wMeasurement(KClmtrBase.KClmtrNative.Measurement* measurement)
             {
 
-				m = TcppNew_4(measurement);
+				m = TcppNew(measurement);
             }
 
 
@@ -805,7 +805,7 @@ namespace KClmtrBase
             public unsafe wMeasurement()
             {
 
-				m = TcppNew_4();
+				m = TcppNew();
             }
 
 			[SpecialName]
@@ -895,7 +895,7 @@ namespace KClmtrBase
 				{
 					// Unlike the matrix wrappers, release here is one native call with the flag 1u
 					// and no separate dispose step.
-					TcppDelete_4(ptr, 1u);
+					TcppDelete(ptr, 1u);
 					m = null;
 
 				}
@@ -940,8 +940,8 @@ namespace KClmtrBase
             public PercentMode percent;
             public wRangeCorrecionArray[] corrections;
 			/// <summary>
-			/// Native flicker settings owned by this wrapper. It is released by TcppDelete_5 and
-			/// then TcppDispose_5, in that order, and nulled afterwards.
+			/// Native flicker settings owned by this wrapper. It is released by TcppDelete and
+			/// then TcppDispose, in that order, and nulled afterwards.
 			/// </summary>
 			unsafe KClmtrBase.KClmtrNative.FlickerSetting* settings;
 
@@ -950,7 +950,7 @@ namespace KClmtrBase
             public unsafe wFlickerSetting(KClmtrBase.KClmtrNative.FlickerSetting* s)
             {
 
-				settings = TcppNew_5(s);
+				settings = TcppNew(s);
             }
 
 
@@ -958,7 +958,7 @@ namespace KClmtrBase
             public unsafe wFlickerSetting()
             {
 
-				settings = TcppNew_5();
+				settings = TcppNew();
             }
 
 			void _wFlickerSetting()
@@ -977,8 +977,8 @@ namespace KClmtrBase
 				KClmtrBase.KClmtrNative.FlickerSetting* ptr = settings;
 				if (ptr != null)
 				{
-					TcppDelete_5(ptr);
-					TcppDispose_5(ptr);
+					TcppDelete(ptr);
+					TcppDispose(ptr);
 					settings = null;
 
 				}
@@ -1038,7 +1038,7 @@ namespace KClmtrBase
 
                 {
 
-					TcppDelete_6(r, 8u);
+					TcppDelete(r, 8u);
 
 
 				}
@@ -1047,7 +1047,7 @@ namespace KClmtrBase
 				protected virtual void Dispose(bool disposing)
 				{
 
-					TcppDelete_6(r, 8u);
+					TcppDelete(r, 8u);
 					r = null;
 				}
 
@@ -1069,7 +1069,7 @@ namespace KClmtrBase
             {
 				/// <summary>
 				/// Native correction entry owned by this wrapper. Every constructor sets it from
-				/// TcppNew_7.
+				/// TcppNew.
 				/// </summary>
 				unsafe KClmtrBase.KClmtrNative.FlickerSetting.RangeCorrecionArray* cArray;
 
@@ -1091,7 +1091,7 @@ namespace KClmtrBase
                 public unsafe wRangeCorrecionArray(KClmtrBase.KClmtrNative.FlickerSetting.RangeCorrecionArray* cArr)
                 {
 
-					cArray = TcppNew_7(cArr);
+					cArray = TcppNew(cArr);
 				}
 
 
@@ -1099,7 +1099,7 @@ namespace KClmtrBase
                 public unsafe wRangeCorrecionArray()
                 {
 
-					cArray = TcppNew_7();
+					cArray = TcppNew();
 				}
 
 				void _wRangeCorrecionArray()
