@@ -125,7 +125,7 @@ namespace YokozunaProbe
         /// <summary>
         /// The sysnc access specbos spectraval
         /// </summary>
-        private object sysnc_access_specbos_spectraval;
+        private object sync_access_specbos_spectraval;
 
         /// <summary>
         /// The device information
@@ -213,7 +213,7 @@ namespace YokozunaProbe
         /// <summary>
         /// The root limit number
         /// </summary>
-        private int ROOP_LIMIT_NUM = 1800;
+        private int LOOP_LIMIT_NUM = 1800;
         /// <summary>
         /// The integration time
         /// </summary>
@@ -233,7 +233,7 @@ namespace YokozunaProbe
         public JETI_DLLWrapper()
         {
             // One lock object serialises every native call made through this wrapper instance.
-            sysnc_access_specbos_spectraval = new object();
+            sync_access_specbos_spectraval = new object();
             connected_info = new DeviceInfo();
         }
 
@@ -250,7 +250,7 @@ namespace YokozunaProbe
             if (!is_port_open)
             {
                 uint connect_num = 0;
-                ret = seach_connect_probe(ref connect_num);
+                ret = search_connect_probe(ref connect_num);
                 if (ret == ReturnCodeList.SUCCESS && connect_num >= 1)
                 {
                     return true;
@@ -291,14 +291,14 @@ namespace YokozunaProbe
             uint ret = ReturnCodeList.SUCCESS;
             
             /*----- 接続デバイスの取得 -----*/
-            System.Threading.Monitor.Enter(sysnc_access_specbos_spectraval);
+            System.Threading.Monitor.Enter(sync_access_specbos_spectraval);
             try
             {
                 ret = NativeJETIDLLMethods.JETI_GetDeviceType(dwDevice, out connect_probe_type);
             }
             finally
             {
-                System.Threading.Monitor.Exit(sysnc_access_specbos_spectraval);
+                System.Threading.Monitor.Exit(sync_access_specbos_spectraval);
             }
 
             return ret;
@@ -309,19 +309,19 @@ namespace YokozunaProbe
         /// </summary>
         /// <param name="connect_device">The connect device.</param>
         /// <returns>System.UInt32.</returns>
-        private uint seach_connect_probe(ref uint connect_device)
+        private uint search_connect_probe(ref uint connect_device)
         {
             uint ret = ReturnCodeList.SUCCESS;
 
             /*----- 接続プローブ数の取得 -----*/
-            System.Threading.Monitor.Enter(sysnc_access_specbos_spectraval);
+            System.Threading.Monitor.Enter(sync_access_specbos_spectraval);
             try
             {
                 ret = NativeJETIDLLMethods.JETI_GetNumDevices(ref connect_device);
             }
             finally
             {
-                System.Threading.Monitor.Exit(sysnc_access_specbos_spectraval);
+                System.Threading.Monitor.Exit(sync_access_specbos_spectraval);
             }
             return ret;
         }
@@ -340,14 +340,14 @@ namespace YokozunaProbe
             StringBuilder cIPAddress = new StringBuilder(16);
             StringBuilder cUSBSerial = new StringBuilder(16);
 
-            System.Threading.Monitor.Enter(sysnc_access_specbos_spectraval);
+            System.Threading.Monitor.Enter(sync_access_specbos_spectraval);
             try
             {
                 ret = NativeJETIDLLMethods.JETI_GetDeviceInfo(num, ref info.bConnType, ref info.bDeviceType, cDeviceSerial, ref info.wComPortNr, ref info.dwBaudrate, cIPAddress, cUSBSerial, ref info.btAddress);
             }
             finally
             {
-                System.Threading.Monitor.Exit(sysnc_access_specbos_spectraval);
+                System.Threading.Monitor.Exit(sync_access_specbos_spectraval);
             }
             if(ret == ReturnCodeList.SUCCESS)
             {
@@ -372,7 +372,7 @@ namespace YokozunaProbe
             // The handle stays 0 if the open fails.
             dwDevice = 0;
 
-            System.Threading.Monitor.Enter(sysnc_access_specbos_spectraval);
+            System.Threading.Monitor.Enter(sync_access_specbos_spectraval);
             try
             {
                 // The baud rate is fixed at 921600 for COM connections.
@@ -380,7 +380,7 @@ namespace YokozunaProbe
             }
             finally
             {
-                System.Threading.Monitor.Exit(sysnc_access_specbos_spectraval);
+                System.Threading.Monitor.Exit(sync_access_specbos_spectraval);
             }
 
             return (ret == ReturnCodeList.SUCCESS);
@@ -401,14 +401,14 @@ namespace YokozunaProbe
             // A failed count leaves this at 0, so the method returns false without opening
             // anything.
             uint connect_device_no = 0;
-            System.Threading.Monitor.Enter(sysnc_access_specbos_spectraval);
+            System.Threading.Monitor.Enter(sync_access_specbos_spectraval);
             try
             {
                 ret = NativeJETIDLLMethods.JETI_GetNumDevices(ref connect_device_no);
             }
             finally
             {
-                System.Threading.Monitor.Exit(sysnc_access_specbos_spectraval);
+                System.Threading.Monitor.Exit(sync_access_specbos_spectraval);
             }
 
             if (connect_device_no != 0 && ret == ReturnCodeList.SUCCESS)
@@ -430,14 +430,14 @@ namespace YokozunaProbe
                 {
                     // The lock is released between enumeration and open, so another thread may
                     // call in between.
-                    System.Threading.Monitor.Enter(sysnc_access_specbos_spectraval);
+                    System.Threading.Monitor.Enter(sync_access_specbos_spectraval);
                     try
                     {
                         ret = NativeJETIDLLMethods.JETI_OpenDevice(device_info.device_no, ref dwDevice);
                     }
                     finally
                     {
-                        System.Threading.Monitor.Exit(sysnc_access_specbos_spectraval);
+                        System.Threading.Monitor.Exit(sync_access_specbos_spectraval);
                     }
 
                     if (ret != ReturnCodeList.SUCCESS)
@@ -477,14 +477,14 @@ namespace YokozunaProbe
         {
             uint ret = ReturnCodeList.SUCCESS;
 
-            System.Threading.Monitor.Enter(sysnc_access_specbos_spectraval);
+            System.Threading.Monitor.Enter(sync_access_specbos_spectraval);
             try
             {
                 ret = NativeJETIDLLMethods.JETI_CloseDevice(dwDevice);
             }
             finally
             {
-                System.Threading.Monitor.Exit(sysnc_access_specbos_spectraval);
+                System.Threading.Monitor.Exit(sync_access_specbos_spectraval);
             }
 
             return ret;
@@ -515,7 +515,7 @@ namespace YokozunaProbe
             // The outputs are all zero on every false return.
             Z = Y = X = 0; // initialize
 
-            System.Threading.Monitor.Enter(sysnc_access_specbos_spectraval);
+            System.Threading.Monitor.Enter(sync_access_specbos_spectraval);
             try
             {
                 // Uses fixed arguments 0.0, 3 and 1, unlike measuredDataxyY, which takes them from
@@ -532,7 +532,7 @@ namespace YokozunaProbe
 
                 // Polls every 100 ms for about 1801 rounds, roughly 180 s, while status stays
                 // true, then aborts the measurement.
-                int roop_counter = 0;
+                int loop_counter = 0;
                 do
                 {
                     ret = NativeJETIDLLMethods.JETI_MeasureStatusEx(dwDevice, out status);
@@ -545,7 +545,7 @@ namespace YokozunaProbe
                     }
 
                     // timeout
-                    if (ROOP_LIMIT_NUM < roop_counter++)
+                    if (LOOP_LIMIT_NUM < loop_counter++)
                     {
                         System.Console.WriteLine("Roop Counter Limit!");
                         ret = NativeJETIDLLMethods.JETI_MeasureBreakEx(dwDevice);
@@ -556,11 +556,11 @@ namespace YokozunaProbe
                 while (status);
                 // Taken once more, so the lock stays held from the measurement to the fetch and
                 // another caller cannot slip in between.
-                System.Threading.Monitor.Enter(sysnc_access_specbos_spectraval);
+                System.Threading.Monitor.Enter(sync_access_specbos_spectraval);
             }
             finally
             {
-                System.Threading.Monitor.Exit(sysnc_access_specbos_spectraval);
+                System.Threading.Monitor.Exit(sync_access_specbos_spectraval);
             }
 
             try
@@ -569,7 +569,7 @@ namespace YokozunaProbe
             }
             finally
             {
-                System.Threading.Monitor.Exit(sysnc_access_specbos_spectraval);
+                System.Threading.Monitor.Exit(sync_access_specbos_spectraval);
             }
 
 
@@ -598,7 +598,7 @@ namespace YokozunaProbe
             // The outputs are all zero on every false return.
             Y = y = x = 0; // initialize
 
-            System.Threading.Monitor.Enter(sysnc_access_specbos_spectraval);
+            System.Threading.Monitor.Enter(sync_access_specbos_spectraval);
             try
             {
                 try
@@ -614,7 +614,7 @@ namespace YokozunaProbe
                         return false;
                     }
 
-                    int roop_counter = 0;
+                    int loop_counter = 0;
                     do
                     {
                         ret = NativeJETIDLLMethods.JETI_MeasureStatusEx(dwDevice, out status);
@@ -626,7 +626,7 @@ namespace YokozunaProbe
                         }
 
                         // timeout
-                        if (ROOP_LIMIT_NUM < roop_counter++)
+                        if (LOOP_LIMIT_NUM < loop_counter++)
                         {
                             System.Console.WriteLine("Roop Counter Limit!");
                             ret = NativeJETIDLLMethods.JETI_MeasureBreakEx(dwDevice);
@@ -647,7 +647,7 @@ namespace YokozunaProbe
                 try
                 {
                     // Any exception from Exit is caught and printed here.
-                    System.Threading.Monitor.Exit(sysnc_access_specbos_spectraval);
+                    System.Threading.Monitor.Exit(sync_access_specbos_spectraval);
                 }
                 catch (Exception e2)
                 {
@@ -655,7 +655,7 @@ namespace YokozunaProbe
                 }
             }
 
-            System.Threading.Monitor.Enter(sysnc_access_specbos_spectraval);
+            System.Threading.Monitor.Enter(sync_access_specbos_spectraval);
             try
             {
                 // Both return codes are OR-combined, so either failure fails the outcome.
@@ -665,7 +665,7 @@ namespace YokozunaProbe
             }
             finally
             {
-                System.Threading.Monitor.Exit(sysnc_access_specbos_spectraval);
+                System.Threading.Monitor.Exit(sync_access_specbos_spectraval);
             }
 
             if (ret == ReturnCodeList.SUCCESS)
@@ -690,7 +690,7 @@ namespace YokozunaProbe
             byte bSyncMode = 0;
 
             // Only logs the current settings; the combined code is not returned.
-            System.Threading.Monitor.Enter(sysnc_access_specbos_spectraval);
+            System.Threading.Monitor.Enter(sync_access_specbos_spectraval);
             try
             {
                 ret |= NativeJETIDLLMethods.JETI_GetSyncFreq(dwDevice, out fSyncFreq);
@@ -698,7 +698,7 @@ namespace YokozunaProbe
             }
             finally
             {
-                System.Threading.Monitor.Exit(sysnc_access_specbos_spectraval);
+                System.Threading.Monitor.Exit(sync_access_specbos_spectraval);
             }
 
             System.Console.WriteLine("*****++++++++++ Setting SyncFreq[{0}] Mode[{1}]", fSyncFreq, bSyncMode);
@@ -810,14 +810,14 @@ namespace YokozunaProbe
 
             uint ret = ReturnCodeList.SUCCESS;
 
-            System.Threading.Monitor.Enter(sysnc_access_specbos_spectraval);
+            System.Threading.Monitor.Enter(sync_access_specbos_spectraval);
             try
             {
                 ret = NativeJETIDLLMethods.JETI_SetSyncMode(dwDevice, mode);
             }
             finally
             {
-                System.Threading.Monitor.Exit(sysnc_access_specbos_spectraval);
+                System.Threading.Monitor.Exit(sync_access_specbos_spectraval);
             }
 
             return ret;
@@ -834,14 +834,14 @@ namespace YokozunaProbe
             uint ret = ReturnCodeList.SUCCESS;
 
             System.Console.WriteLine("*****++++++++++ [set_sync_freq] SyncFreq[{0}]", freq);
-            System.Threading.Monitor.Enter(sysnc_access_specbos_spectraval);
+            System.Threading.Monitor.Enter(sync_access_specbos_spectraval);
             try
             {
                 ret = NativeJETIDLLMethods.JETI_SetSyncFreq(dwDevice, freq);
             }
             finally
             {
-                System.Threading.Monitor.Exit(sysnc_access_specbos_spectraval);
+                System.Threading.Monitor.Exit(sync_access_specbos_spectraval);
             }
 
             return ret;
