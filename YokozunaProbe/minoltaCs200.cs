@@ -22,7 +22,7 @@ namespace YokozunaProbe
     /// </summary>
     public class MinoltaCs200Wrapper
     {
-        private object sysnc_access_cs200;
+        private object sync_access_cs200;
 
         private int index_num;
 
@@ -31,7 +31,7 @@ namespace YokozunaProbe
         /// </summary>
         public MinoltaCs200Wrapper(int index)
         {
-            this.sysnc_access_cs200 = new object();
+            this.sync_access_cs200 = new object();
 
             index_num = index;        
         }
@@ -43,7 +43,7 @@ namespace YokozunaProbe
         public bool pipeOpen()
         {
             int ret;
-            lock(sysnc_access_cs200)
+            lock(sync_access_cs200)
             {
                 ret = NativeCS200Methods.int_usb(this.index_num);
             }            
@@ -60,12 +60,12 @@ namespace YokozunaProbe
         /// <returns></returns>
         public bool zeroCalibration()
         {
-            var recieveDat = new StringBuilder(250);
+            var receiveDat = new StringBuilder(250);
             // Command plus CRLF is 5 characters, the same as the length passed to write.
             var sendCmd = ("ZRC" + "\r\n").ToCharArray();
             int ret;
 
-            lock(sysnc_access_cs200)
+            lock(sync_access_cs200)
             {
                 // A negative return means failure, so ConstDataCode values are not compared here;
                 // the reply is read only to clear it.
@@ -78,9 +78,9 @@ namespace YokozunaProbe
             }
             else
             {
-                lock(sysnc_access_cs200)
+                lock(sync_access_cs200)
                 {
-                    ret = NativeCS200Methods.read64_usb(this.index_num, recieveDat, 1, 250);
+                    ret = NativeCS200Methods.read64_usb(this.index_num, receiveDat, 1, 250);
                 }
                 if(0 > ret)
                 {
@@ -97,10 +97,10 @@ namespace YokozunaProbe
         /// <param name="speed"></param>
         public bool setMesasureSpeed(int speed)
         {
-            var recieveDat = new StringBuilder(250);
+            var receiveDat = new StringBuilder(250);
             var sendCmd = ("SPS," + speed + "\r\n").ToCharArray();
             int ret;
-            lock(sysnc_access_cs200)
+            lock(sync_access_cs200)
             {
                 // The length is taken from the array here because the speed value can have more
                 // than one digit.
@@ -112,9 +112,9 @@ namespace YokozunaProbe
             }
             else
             {
-                lock(sysnc_access_cs200)
+                lock(sync_access_cs200)
                 {
-                    ret = NativeCS200Methods.read64_usb(this.index_num, recieveDat, 1, 250);
+                    ret = NativeCS200Methods.read64_usb(this.index_num, receiveDat, 1, 250);
                 }
                 if(0 > ret)
                 {
@@ -131,11 +131,11 @@ namespace YokozunaProbe
         /// <returns></returns>
         public bool remoteOn()
         {
-            var recieveDat = new StringBuilder(250);
+            var receiveDat = new StringBuilder(250);
             var sendCmd = ("RMT,1" + "\r\n").ToCharArray();
             int ret;
 
-            lock(sysnc_access_cs200)
+            lock(sync_access_cs200)
             {
                 // "RMT,1" plus CRLF is 7 characters.
                 ret = NativeCS200Methods.write64_usb(this.index_num, sendCmd, 1, 7);
@@ -146,9 +146,9 @@ namespace YokozunaProbe
             }
             else
             {
-                lock(sysnc_access_cs200)
+                lock(sync_access_cs200)
                 {
-                    ret = NativeCS200Methods.read64_usb(this.index_num, recieveDat, 1, 250);
+                    ret = NativeCS200Methods.read64_usb(this.index_num, receiveDat, 1, 250);
                 }
                 if(0 > ret)
                 {
@@ -164,13 +164,13 @@ namespace YokozunaProbe
         /// </summary>
         public bool measureTrigger()
         {
-            var recieveDat = new StringBuilder(250);
+            var receiveDat = new StringBuilder(250);
             var sendCmd = ("MES,1" + "\r\n").ToCharArray();
             // "MES,1" plus CRLF is 7 characters; changing the command means changing this length
             // too.
             var wrt_len = 7;
             int ret;
-            lock(sysnc_access_cs200)
+            lock(sync_access_cs200)
             {
                 ret = NativeCS200Methods.write64_usb(this.index_num, sendCmd, 1, wrt_len);
             }
@@ -180,9 +180,9 @@ namespace YokozunaProbe
             }
             else
             {                
-                lock(sysnc_access_cs200)
+                lock(sync_access_cs200)
                 {
-                    ret = NativeCS200Methods.read64_usb(this.index_num, recieveDat, 1, 250);
+                    ret = NativeCS200Methods.read64_usb(this.index_num, receiveDat, 1, 250);
                 }
                 if(0 > ret)
                 {
@@ -190,16 +190,16 @@ namespace YokozunaProbe
                 }
                 else
                 {
-                    string receve_str = recieveDat.ToString();
+                    string receive_str = receiveDat.ToString();
                     // The status stands at the start of the reply, as measureData reads "ER" there.
-                    if(receve_str.Substring(0, 2) == "OK")
+                    if(receive_str.Substring(0, 2) == "OK")
                     {
                         int sleep_time;
                         
                         // Two digits at offsets 6 to 7 are read as the measurement time in
                         // seconds; a reply shorter than 8 characters throws
                         // ArgumentOutOfRangeException.
-                        if(!int.TryParse(receve_str.Substring(6, 2), out sleep_time))
+                        if(!int.TryParse(receive_str.Substring(6, 2), out sleep_time))
                         {
                             return false;
                         }
@@ -223,7 +223,7 @@ namespace YokozunaProbe
         /// <returns></returns>
         public CIExyY measureData(string read_mode)
         {
-            var recieveDat = new StringBuilder(250);
+            var receiveDat = new StringBuilder(250);
             // The fixed write length of 7 matches "MDR," with a one-character mode and CRLF;
             // longer mode strings are cut short.
             var sendCmd = ("MDR," + read_mode + "\r\n").ToCharArray();
@@ -237,7 +237,7 @@ namespace YokozunaProbe
             // the measurement is still running.
             while (true)
             {
-                lock(sysnc_access_cs200)
+                lock(sync_access_cs200)
                 {
                     ret = NativeCS200Methods.write64_usb(this.index_num, sendCmd, 1, 7);
                 }
@@ -249,9 +249,9 @@ namespace YokozunaProbe
                     return null;
                 }
 
-                lock(sysnc_access_cs200)
+                lock(sync_access_cs200)
                 {
-                    ret = NativeCS200Methods.read64_usb(this.index_num, recieveDat, 1, 250);
+                    ret = NativeCS200Methods.read64_usb(this.index_num, receiveDat, 1, 250);
                 }
                 if (0 > ret)
                 {
@@ -259,15 +259,15 @@ namespace YokozunaProbe
                     return null;
                 }
 
-                string receve_str = recieveDat.ToString();
-                if (string.Compare(receve_str.Substring(0, 2), "ER") == 0)
+                string receive_str = receiveDat.ToString();
+                if (string.Compare(receive_str.Substring(0, 2), "ER") == 0)
                 {
                     // 測定中のため待って再取得
                     System.Threading.Thread.Sleep(300);
                 }
                 else
                 {
-                    string[] items = receve_str.Split(',');
+                    string[] items = receive_str.Split(',');
                     // Needs at least 12 comma fields, with Lv, x and y at fields 9, 10 and 11;
                     // shorter replies are logged and requested again.
                     if (items.Count() >= 12)
@@ -281,7 +281,7 @@ namespace YokozunaProbe
                         measure_data.y = y;
                         break;
                     }
-                    System.Console.WriteLine(receve_str);
+                    System.Console.WriteLine(receive_str);
                 }
             }
 
@@ -295,7 +295,7 @@ namespace YokozunaProbe
         public bool closePipe()
         {
             int ret;
-            lock(sysnc_access_cs200)
+            lock(sync_access_cs200)
             {
                 ret = NativeCS200Methods.end_usb(this.index_num);
             }
@@ -313,7 +313,7 @@ namespace YokozunaProbe
         public int canControlProbNum()
         {
             int ret = 0;
-            lock(sysnc_access_cs200)
+            lock(sync_access_cs200)
             {
                 ret = NativeCS200Methods.get_num();
             }            

@@ -18,7 +18,7 @@ namespace YokozunaProbe
     /// </summary>
     public class MinoltaUsb : IProbe
     {
-        Ca200 cas200_obj;
+        Ca200 ca200_obj;
 
         Ca connect_ca_obj;
 
@@ -26,7 +26,7 @@ namespace YokozunaProbe
 
         Memory memory_obj;
 
-        object sysnc_probe_access;
+        object sync_probe_access;
 
         int offset_x3;
         int offset_y3;
@@ -42,9 +42,9 @@ namespace YokozunaProbe
 
         public MinoltaUsb(int value)
         {
-            this.cas200_obj = new Ca200();
+            this.ca200_obj = new Ca200();
 
-            sysnc_probe_access = new object();
+            sync_probe_access = new object();
 
             average_number = value;
 
@@ -67,7 +67,7 @@ namespace YokozunaProbe
 
             // Drops every COM reference and forces a collection so the server objects are
             // released; isConnected builds a new Ca200 afterwards.
-            cas200_obj = null;
+            ca200_obj = null;
 
             connect_ca_obj = null;
 
@@ -83,7 +83,7 @@ namespace YokozunaProbe
         {
             // Must run after AutoConnect succeeds, because SingleCa and its probe and memory
             // objects come from the connected server.
-            connect_ca_obj = cas200_obj.SingleCa;
+            connect_ca_obj = ca200_obj.SingleCa;
 
             connect_probe_obj = connect_ca_obj.SingleProbe;
 
@@ -152,7 +152,7 @@ namespace YokozunaProbe
             {
                 xyY_sum[i] = new CIExyY();
                 {
-                    lock (sysnc_probe_access)
+                    lock (sync_probe_access)
                     {
                         try
                         {
@@ -255,7 +255,7 @@ namespace YokozunaProbe
         {
             try
             {
-                this.cas200_obj.AutoConnect();
+                this.ca200_obj.AutoConnect();
             }
             catch (Exception e)
             {
@@ -269,14 +269,14 @@ namespace YokozunaProbe
 
         public bool isConnected()
         {
-            if(null == cas200_obj)
+            if(null == ca200_obj)
             {
-                this.cas200_obj = new Ca200();
+                this.ca200_obj = new Ca200();
             }
 
             if(false == is_connect)
             {
-                lock(sysnc_probe_access)
+                lock(sync_probe_access)
                 {
                     try
                     {
@@ -296,7 +296,7 @@ namespace YokozunaProbe
                             {
                                 thread.Abort();
                                 Close();
-                                this.cas200_obj = new Ca200();
+                                this.ca200_obj = new Ca200();
 
                                 // The timeout is caught by the catch below, which leaves the lock
                                 // and returns false.
@@ -324,7 +324,7 @@ namespace YokozunaProbe
                         is_connect = false;
 
                         Close();
-                        this.cas200_obj = new Ca200();
+                        this.ca200_obj = new Ca200();
 
                         return false;
                     }
@@ -339,7 +339,7 @@ namespace YokozunaProbe
             }
             else
             {
-                lock(sysnc_probe_access)
+                lock(sync_probe_access)
                 {
                     try
                     {
@@ -354,7 +354,7 @@ namespace YokozunaProbe
                         is_connect = false;
 
                         Close();
-                        this.cas200_obj = new Ca200();
+                        this.ca200_obj = new Ca200();
 
                         return false;
                     }
