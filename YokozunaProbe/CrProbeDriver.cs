@@ -18,16 +18,16 @@ namespace YokozunaProbe
         /// thread, and are consumed by read_message on the caller's thread.
         /// </summary>
         private SafeSerialPort serialPort;
-        private const int RECIEVE_WAIT_SHORT = 100; // 0.1s
-        private const int RECIEVE_WAIT_MIDUAM = 300; // 0.3s
-        private const int RECIEVE_WAIT_LONG = 900; //0.9s
-        private const char RECIEVE_MSG_SEPARATOR = ':';
-        private const int RECIEVE_MSG_TYPE = 0;
-        private const int RECIEVE_MSG_TYPEDATA = 1;
-        private const int RECIEVE_MSG_COMMAND = 2;
-        private const int RECIEVE_MSG_RESULT = 3;
-        private const string RECIEVE_MSG_TYPE_ERR = "ER";
-        private const string RECIEVE_MSG_TYPE_OK = "OK";
+        private const int RECEIVE_WAIT_SHORT = 100; // 0.1s
+        private const int RECEIVE_WAIT_MEDIUM = 300; // 0.3s
+        private const int RECEIVE_WAIT_LONG = 900; //0.9s
+        private const char RECEIVE_MSG_SEPARATOR = ':';
+        private const int RECEIVE_MSG_TYPE = 0;
+        private const int RECEIVE_MSG_TYPEDATA = 1;
+        private const int RECEIVE_MSG_COMMAND = 2;
+        private const int RECEIVE_MSG_RESULT = 3;
+        private const string RECEIVE_MSG_TYPE_ERR = "ER";
+        private const string RECEIVE_MSG_TYPE_OK = "OK";
         private const string SET_PROBE_SETTING_SPEED = "Normal";
         private const string SET_PROBE_SETTING_SYNC_MODE = "None";
         private const string SET_PROBE_SETTING_EX_MODE = "Auto"; 
@@ -125,13 +125,13 @@ namespace YokozunaProbe
             string id = "";
             // "RC" lists the choices the probe offers. The step below maps the wanted name to the
             // probe's own ID, which is then sent with "SM".
-            bool result = this.ExecCommand("RC", "ExposureMode", "", RECIEVE_WAIT_MIDUAM, ref ret_data);
+            bool result = this.ExecCommand("RC", "ExposureMode", "", RECEIVE_WAIT_MEDIUM, ref ret_data);
             analysis_setting_item(ret_data, ret_data.Count, SET_PROBE_SETTING_EX_MODE, ref id);
             if (result && id != "")
             {
                 ret_data.Clear();
                 // The outcome of the "SM" step decides the returned result.
-                result &= this.ExecCommand("SM", "ExposureMode", id, RECIEVE_WAIT_MIDUAM, ref ret_data);
+                result &= this.ExecCommand("SM", "ExposureMode", id, RECEIVE_WAIT_MEDIUM, ref ret_data);
             }
             return result;
         }
@@ -139,7 +139,7 @@ namespace YokozunaProbe
         private bool set_exposure_x()
         {
             List<string> ret_data = new List<string>();
-            bool result = this.ExecCommand("SM", "ExposureX", "1", RECIEVE_WAIT_MIDUAM, ref ret_data);
+            bool result = this.ExecCommand("SM", "ExposureX", "1", RECEIVE_WAIT_MEDIUM, ref ret_data);
             return result;
         }
 
@@ -148,12 +148,12 @@ namespace YokozunaProbe
         {
             List<string> ret_data = new List<string>();
             string id = "";
-            bool result = this.ExecCommand("RC", "Speed", "", RECIEVE_WAIT_MIDUAM, ref ret_data);
+            bool result = this.ExecCommand("RC", "Speed", "", RECEIVE_WAIT_MEDIUM, ref ret_data);
             analysis_setting_item(ret_data, ret_data.Count, SET_PROBE_SETTING_SPEED, ref id);
             if (result && id != "")
             {
                 ret_data.Clear();
-                result &= this.ExecCommand("SM", "Speed", id, RECIEVE_WAIT_MIDUAM, ref ret_data);
+                result &= this.ExecCommand("SM", "Speed", id, RECEIVE_WAIT_MEDIUM, ref ret_data);
             }
             return result;
         }
@@ -161,12 +161,12 @@ namespace YokozunaProbe
         {
             List<string> ret_data = new List<string>();
             string id = "";
-            bool result = this.ExecCommand("RC", "SyncMode", "", RECIEVE_WAIT_MIDUAM, ref ret_data);
+            bool result = this.ExecCommand("RC", "SyncMode", "", RECEIVE_WAIT_MEDIUM, ref ret_data);
             analysis_setting_item(ret_data, ret_data.Count, SET_PROBE_SETTING_SYNC_MODE, ref id);
             if (result && id != "")
             {
                 ret_data.Clear();
-                result &= this.ExecCommand("SM", "SyncMode", id, RECIEVE_WAIT_MIDUAM, ref ret_data);
+                result &= this.ExecCommand("SM", "SyncMode", id, RECEIVE_WAIT_MEDIUM, ref ret_data);
             }
             return result;
         }
@@ -204,7 +204,7 @@ namespace YokozunaProbe
         public bool getModelName(ref string model)
         {
             List<string> ret_data = new List<string>();
-            bool result = this.ExecCommand("RC", "Model", "", RECIEVE_WAIT_MIDUAM, ref ret_data);
+            bool result = this.ExecCommand("RC", "Model", "", RECEIVE_WAIT_MEDIUM, ref ret_data);
             if (result)
             {
                 // The first reply field (the RESULT part of the OK line) is taken as the model
@@ -221,7 +221,7 @@ namespace YokozunaProbe
             List<string> ret_data = new List<string>();
             // Waits up to 900 polls of 100 ms, about 90 s, because a measurement takes far longer
             // than a settings query.
-            bool result = this.ExecCommand("M", "", "", RECIEVE_WAIT_LONG, ref ret_data);
+            bool result = this.ExecCommand("M", "", "", RECEIVE_WAIT_LONG, ref ret_data);
             return result;
         }
         /// <summary>
@@ -234,11 +234,11 @@ namespace YokozunaProbe
             List<string> ret_msg_xy = new List<string>();
             // Both replies must be OK to pass the check below. The empty-string checks are what
             // reject a missing reply.
-            result &= this.ExecCommand("RM", "xy", "", RECIEVE_WAIT_MIDUAM, ref ret_msg_xy);
+            result &= this.ExecCommand("RM", "xy", "", RECEIVE_WAIT_MEDIUM, ref ret_msg_xy);
             string ret_str_xy = ret_msg_xy.Count > 0 ? ret_msg_xy[0].ToString() : "";
 
             List<string> ret_msg_Y = new List<string>();
-            result &= this.ExecCommand("RM", "Y", "", RECIEVE_WAIT_MIDUAM, ref ret_msg_Y);
+            result &= this.ExecCommand("RM", "Y", "", RECEIVE_WAIT_MEDIUM, ref ret_msg_Y);
             string ret_str_Y = ret_msg_Y.Count > 0 ? ret_msg_Y[0].ToString() : "";
 
             if (result && ret_str_xy != "" && ret_str_Y != "")
@@ -352,27 +352,27 @@ namespace YokozunaProbe
                 {
                     break;
                 }
-                Thread.Sleep(RECIEVE_WAIT_SHORT);
+                Thread.Sleep(RECEIVE_WAIT_SHORT);
             }
 
             if (receivedQ.Count != 0)
             {
                 receivedQ.TryDequeue(out string msg);
-                string[] msg_split = msg.Split(RECIEVE_MSG_SEPARATOR);
-                result = RECIEVE_MSG_TYPE_OK == msg_split[RECIEVE_MSG_TYPE];
-                ret_data.Add(msg_split[RECIEVE_MSG_RESULT]);
+                string[] msg_split = msg.Split(RECEIVE_MSG_SEPARATOR);
+                result = RECEIVE_MSG_TYPE_OK == msg_split[RECEIVE_MSG_TYPE];
+                ret_data.Add(msg_split[RECEIVE_MSG_RESULT]);
                 ret_num += 1;
 
                 //受け取ったCOMであった場合
-                if (result && msg_split[RECIEVE_MSG_COMMAND].StartsWith("RC"))
+                if (result && msg_split[RECEIVE_MSG_COMMAND].StartsWith("RC"))
                 {
                     int num = 0;
-                    int.TryParse(msg_split[RECIEVE_MSG_RESULT], out num);
+                    int.TryParse(msg_split[RECEIVE_MSG_RESULT], out num);
                     for (int i = 0; i < num; ++i)
                     {
                         for (int wait = 0; wait < wait_count && receivedQ.Count == 0; wait++)
                         {
-                            Thread.Sleep(RECIEVE_WAIT_SHORT);
+                            Thread.Sleep(RECEIVE_WAIT_SHORT);
                         }
                         if (receivedQ.TryDequeue(out string line))
                         {
@@ -395,7 +395,7 @@ namespace YokozunaProbe
             }
             else
             {
-                Console.WriteLine("Recieved msg is Time Out!! ({0}ms)", wait_count * RECIEVE_WAIT_SHORT);
+                Console.WriteLine("Recieved msg is Time Out!! ({0}ms)", wait_count * RECEIVE_WAIT_SHORT);
                 result = false;
             }
 
