@@ -157,9 +157,9 @@ namespace YokozunaProbe
 
         private void get_current_ch()
         {
-            int memcanel = 0;
-            get_error_msg(obj_memory.get_ChannelNO(ref memcanel));
-            Console.WriteLine("Get memory_ch:{0}", memcanel);
+            int memory_channel = 0;
+            get_error_msg(obj_memory.get_ChannelNO(ref memory_channel));
+            Console.WriteLine("Get memory_ch:{0}", memory_channel);
         }
 
         public int getWait()

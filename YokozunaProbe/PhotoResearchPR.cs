@@ -18,7 +18,7 @@ namespace YokozunaProbe
         /// </summary>
         const int TIME_OUT_READ_DATA = 20000;
         const int TIME_OUT_SEARCH = 500;
-        const int BO_RATE = 2400;
+        const int BAUD_RATE = 2400;
         const int DATA_BIT = 8;
 
         /// <summary>
@@ -83,7 +83,7 @@ namespace YokozunaProbe
         const int COLOR_INDEX_Z = 6;
         const int EXPONENT_INDEX_Z = 7;
 
-        const char PLUSE = '+';
+        const char PLUS = '+';
 
         /// <summary>
         /// The port is not opened here; isConnected finds it through WMI and opens it.
@@ -106,7 +106,7 @@ namespace YokozunaProbe
             if (!is_open)
             {
                 serialPort.PortName = com_port;
-                serialPort.BaudRate = BO_RATE;         //ボーレート
+                serialPort.BaudRate = BAUD_RATE;         //ボーレート
                 serialPort.Parity = System.IO.Ports.Parity.None;    //パリティ
                 serialPort.DataBits = DATA_BIT;             //データビット
                 serialPort.StopBits = System.IO.Ports.StopBits.One;//ストップビット
@@ -339,7 +339,7 @@ namespace YokozunaProbe
             float number =  float.Parse(exponent_number, CultureInfo.InvariantCulture);
             int  power = int.Parse(exponent_power[EXPONENT_POWER_NUMBER].ToString());
             float value = 0.0f;
-            if(exponent_power[EXPONENT_INDEX_CODE] == PLUSE)
+            if(exponent_power[EXPONENT_INDEX_CODE] == PLUS)
             {
                 value = number * (float) Math.Pow(EXPONENT_NUMBER, power);
             }
@@ -392,10 +392,10 @@ namespace YokozunaProbe
                 {
                     is_connect = true;
                     serialPort.ReadTimeout = TIME_OUT_READ_DATA;
-                    string modle = getProbeType();
-                    if (modle != null)
+                    string model = getProbeType();
+                    if (model != null)
                     {
-                        Console.WriteLine("Get Modle Name:" + modle);
+                        Console.WriteLine("Get Modle Name:" + model);
                     }
                 }
             }

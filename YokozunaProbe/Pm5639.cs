@@ -17,7 +17,7 @@ namespace YokozunaProbe
         SafeSerialPort serialPort;
         bool is_connect, is_open;
         string serial_com_port;
-        int serial_bo_rate;
+        int serial_baud_rate;
 
         /// <summary>
         /// Probeのオフセットデータ（x4, y4）
@@ -38,7 +38,7 @@ namespace YokozunaProbe
         public Pm5639(string com_port, int bo_rate, int value)
         {
             serial_com_port = com_port;
-            serial_bo_rate = bo_rate;
+            serial_baud_rate = bo_rate;
             serialPort = new SafeSerialPort();
             serialPort.PortName = com_port;
             serialPort.BaudRate = bo_rate;         //ボーレート
@@ -243,7 +243,7 @@ namespace YokozunaProbe
                         serialPort.Close();
                         serialPort = new SafeSerialPort();
                         serialPort.PortName = serial_com_port;
-                        serialPort.BaudRate = serial_bo_rate;         //ボーレート
+                        serialPort.BaudRate = serial_baud_rate;         //ボーレート
                         serialPort.Parity = System.IO.Ports.Parity.None;    //パリティ
                         serialPort.DataBits = 8;             //データビット
                         serialPort.StopBits = System.IO.Ports.StopBits.Two;//ストップビット
