@@ -63,7 +63,7 @@ namespace YokozunaProbe
 		/// </summary>
 		public int read(ref CIExyY xyY)
         {
-            int result = 0;
+            int result = ProbeStatus.OK;
             bool mf_result = false;
             CIExyY[] readings = new CIExyY[average_number];
             lock (sync_object)
@@ -76,12 +76,12 @@ namespace YokozunaProbe
                     {
                         result = cr_probe.getMeasuredData(out readings[i]);
                         Console.WriteLine(" [CrProbe] read_data[{0}] = [x:{1}, y:{2}, Y:{3}]", i, readings[i].x4, readings[i].y4, readings[i].Y);
-                        if (result != 0)
+                        if (result != ProbeStatus.OK)
                             break;
                     }
                     else
                     {
-                        result = 2;
+                        result = ProbeStatus.ILLEGAL_DATA;
                         break;
                     }
 
@@ -89,7 +89,7 @@ namespace YokozunaProbe
 
             }
 
-            if (result == 0)
+            if (result == ProbeStatus.OK)
             {
                 int x = 0;
                 int y = 0;

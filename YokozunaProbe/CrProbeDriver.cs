@@ -257,10 +257,10 @@ namespace YokozunaProbe
             }
             else
             {
-                return 2;
+                return ProbeStatus.ILLEGAL_DATA;
             }
 
-            return 0;
+            return ProbeStatus.OK;
 
         }
 

@@ -49,7 +49,7 @@ namespace YokozunaProbe
 			Thread.Sleep(0);
 			// Fixed reading returned by the dummy, set through the x3/y3 fields rather than x4/y4.
 			xyY.x3 = 313; xyY.y3 = 329; xyY.Y = 100.0f;
-			return 0;
+			return ProbeStatus.OK;
 		}
 		public string getMessageString(string situation)
 		{

@@ -103,7 +103,7 @@ namespace YokozunaProbe
 				}
 				else
                 {
-                    return 2;
+                    return ProbeStatus.ILLEGAL_DATA;
                 }
             }
             int x = 0;
@@ -119,7 +119,7 @@ namespace YokozunaProbe
             xyY.x4 = x / average_number;
             xyY.y4 = y / average_number;
             xyY.Y = Y / average_number;//0.01df単位でYは表現される
-			return 0;
+			return ProbeStatus.OK;
         }
         public string getMessageString(string situation)
         {

@@ -209,7 +209,7 @@ namespace YokozunaProbe
             {
                 // Return codes: 0 OK, 1 not connected, 2 SDK call failed or threw. The array above
                 // is already allocated by now.
-                return 1;
+                return ProbeStatus.NO_PROBE;
             }
 
             for (int i = 0; i < average_number; i++)
@@ -228,13 +228,13 @@ namespace YokozunaProbe
                         // CIE（1931）y色度
                         || get_error_msg(obj_probe.get_sy(ref cieyY_y)) != SDK2_ERR_CODE_NO_ERR)
                     {
-                        return 2;
+                        return ProbeStatus.ILLEGAL_DATA;
                     }
                 }
                 catch (Exception err)
                 {
                     Console.WriteLine("Minolta probe error::{0}", err.Message);
-                    return 2;
+                    return ProbeStatus.ILLEGAL_DATA;
                 }
                 finally
                 {
@@ -269,7 +269,7 @@ namespace YokozunaProbe
             xyY.y4 = y_total / average_number;
             xyY.Y = Y_total / average_number;
 
-            return 0;
+            return ProbeStatus.OK;
         }
 
         public string getMessageString(string situation)

@@ -280,7 +280,7 @@ namespace YokozunaProbe
                 }
                 if (!ret)
                 {
-                    return 1;
+                    return ProbeStatus.NO_PROBE;
                 }
 
                 // readMessage returns true with null after the port is disposed, so a null here
@@ -289,7 +289,7 @@ namespace YokozunaProbe
                 {
                     //command error
                     is_connect = false;
-                    return 2;
+                    return ProbeStatus.ILLEGAL_DATA;
                 }
 
                 string[] scan_datas = data.Split(data_splits);
@@ -304,13 +304,13 @@ namespace YokozunaProbe
                 else
                 {
                     //not receive check code
-                   return 2;
+                   return ProbeStatus.ILLEGAL_DATA;
                 }
 
                 // An all-zero xyY is taken as a failed measurement rather than a real reading.
                 if (ciexyY_data[read_count].x == 0.0f && ciexyY_data[read_count].y == 0.0f && ciexyY_data[read_count].Y== 0.0f)
                 {
-                    return 2;
+                    return ProbeStatus.ILLEGAL_DATA;
                 }
             }
             // Same integer averaging as the other drivers; average_number must be at least 1.
@@ -327,7 +327,7 @@ namespace YokozunaProbe
             xyY.y4 = y_total / average_number;
             xyY.Y = Y_total / average_number;
 
-            return 0;
+            return ProbeStatus.OK;
         }
 
         /// <summary>

@@ -141,23 +141,23 @@ namespace YokozunaProbe
                 {
                     string dmy_data;
                     ret = readMessage(out dmy_data);
-                    if (!ret) return 1;
+                    if (!ret) return ProbeStatus.NO_PROBE;
                     Console.WriteLine("dummy[{0}] -> data[{1}]", dummy, dmy_data);
                 }
                 ret = readMessage(out data);
-                if (!ret) return 1;
+                if (!ret) return ProbeStatus.NO_PROBE;
                 Console.WriteLine(data);
                 if (data == null)
                 {
                     //command error
                     is_connect = false;
-                    return 2;
+                    return ProbeStatus.ILLEGAL_DATA;
                 }
 
                 // Needs at least three comma-separated X, Y, Z fields in invariant culture, such
                 // as "12.5,13.1,14.2". Extra fields are ignored.
                 string[] tmp = data.Split(',');
-                if (tmp.Length < 3) return 2;
+                if (tmp.Length < 3) return ProbeStatus.ILLEGAL_DATA;
                 float scanX = float.Parse(tmp[0], CultureInfo.InvariantCulture);
                 float scanY = float.Parse(tmp[1], CultureInfo.InvariantCulture);
                 float scanZ = float.Parse(tmp[2], CultureInfo.InvariantCulture);
@@ -165,7 +165,7 @@ namespace YokozunaProbe
                 
                 if (ciexyY_data[read_count].x == 0.0f && ciexyY_data[read_count].y == 0.0f && ciexyY_data[read_count].Y== 0.0f)
                 {
-                    return 2;
+                    return ProbeStatus.ILLEGAL_DATA;
                 }
             }
             int x_total = 0, y_total = 0;
@@ -181,7 +181,7 @@ namespace YokozunaProbe
             xyY.y4 = y_total / average_number;
             xyY.Y = Y_total / average_number;
 
-            return 0;
+            return ProbeStatus.OK;
         }
 
         /// <summary>

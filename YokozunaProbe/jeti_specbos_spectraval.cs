@@ -104,7 +104,7 @@ namespace YokozunaProbe
                 // fetch, which returns 2.
                 bool b = jeti_control.setSyncPerformMeasurment(dwDevice);
                 if (!b)
-                    return 1;
+                    return ProbeStatus.NO_PROBE;
             }
 
             // An average_number of zero makes the divisions below throw DivideByZeroException.
@@ -128,7 +128,7 @@ namespace YokozunaProbe
                 }
                 else
                 {
-                    return 2;
+                    return ProbeStatus.ILLEGAL_DATA;
                 }
             }
 
@@ -152,7 +152,7 @@ namespace YokozunaProbe
 
             Console.WriteLine("       read data[{0}, {1}, {2}]", xyY.x4, xyY.y4, xyY.Y);
 
-            return 0;
+            return ProbeStatus.OK;
         }
 
         public string getMessageString(string situation)

@@ -125,12 +125,12 @@ namespace YokozunaProbe
                     else
                     {
                         Console.WriteLine("Error:" + (int)per_measure.errorcode);
-                        return 2;
+                        return ProbeStatus.ILLEGAL_DATA;
                     }
                 }
                 else
                 {
-                    return 2;
+                    return ProbeStatus.ILLEGAL_DATA;
                 }
             }
 
@@ -149,7 +149,7 @@ namespace YokozunaProbe
             xyY.y4 = sum_y4 / average_number;
             xyY.Y = sum_Y / average_number;
 
-            return 0;
+            return ProbeStatus.OK;
         }
 
         public string getMessageString(string situation)

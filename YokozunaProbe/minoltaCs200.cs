@@ -492,7 +492,7 @@ namespace YokozunaProbe
                 xyY_sum[i] = cs200.measureData(ReadLvxyMode);
                 if (xyY_sum[i] == null)
                 {
-                    return 2;
+                    return ProbeStatus.ILLEGAL_DATA;
                 }
             }
 
@@ -513,7 +513,7 @@ namespace YokozunaProbe
             xyY.Y = sum_Y / average_number;
 
 
-            return 0;
+            return ProbeStatus.OK;
         }
 
         public string getMessageString(string situation)

@@ -163,7 +163,7 @@ namespace YokozunaProbe
                         {
                             Console.WriteLine(e.Message);
 
-                            return 2;
+                            return ProbeStatus.ILLEGAL_DATA;
                         }
                     }
 
@@ -182,7 +182,7 @@ namespace YokozunaProbe
                     catch (Exception e)
                     {
                         System.Console.WriteLine("Minolta probe error::{0}", e.Message);
-                        return 2;
+                        return ProbeStatus.ILLEGAL_DATA;
                     }
                 }
             }
@@ -205,7 +205,7 @@ namespace YokozunaProbe
                 xyY.Y = sum_Y / average_number;
             }
 
-            return 0;
+            return ProbeStatus.OK;
         }
 
         public string getMessageString(string situation)
