@@ -432,28 +432,28 @@ namespace YokozunaProbe
             [DllImport("i1Pro64.dll", CallingConvention = CallingConvention.Cdecl)]
             public static extern I1_ErrorType I1_GetDevices(out IntPtr devices, ref UInt64 count);
 
-            [DllImport("i1pro64.dll", CallingConvention = CallingConvention.Cdecl)]
+            [DllImport("i1Pro64.dll", CallingConvention = CallingConvention.Cdecl)]
             public static extern I1_ErrorType I1_OpenDevice(IntPtr devHndl);
 
-            [DllImport("i1pro64.dll", CallingConvention = CallingConvention.Cdecl)]
+            [DllImport("i1Pro64.dll", CallingConvention = CallingConvention.Cdecl)]
             public static extern I1_ErrorType I1_CloseDevice(IntPtr devHndl);
 
-            [DllImport("i1pro64.dll", CallingConvention = CallingConvention.Cdecl)]
+            [DllImport("i1Pro64.dll", CallingConvention = CallingConvention.Cdecl)]
             public static extern I1_ConnectionStatusType I1_GetConnectionStatus(IntPtr devHndl);
 
             //コールドスタートから測定するのに必要な関数
             [DllImport("i1Pro64.dll", CallingConvention = CallingConvention.Cdecl)]
             public static extern I1_ErrorType I1_SetOption(IntPtr handle, string key, string value);
 
-            [DllImport("i1pro64.dll", CallingConvention = CallingConvention.Cdecl)]
+            [DllImport("i1Pro64.dll", CallingConvention = CallingConvention.Cdecl)]
             public static extern I1_ErrorType I1_Calibrate(IntPtr handle);
 
-            [DllImport("i1pro64.dll", CallingConvention = CallingConvention.Cdecl)]
+            [DllImport("i1Pro64.dll", CallingConvention = CallingConvention.Cdecl)]
             public static extern I1_ErrorType I1_TriggerMeasurement(IntPtr handle);
 
-            [DllImport("i1pro64.dll", CallingConvention = CallingConvention.Cdecl)]
+            [DllImport("i1Pro64.dll", CallingConvention = CallingConvention.Cdecl)]
             public static extern I1_ErrorType I1_GetTriStimulus(IntPtr handle, float[] readData, int key);
-            [DllImport("i1pro64.dll", CallingConvention = CallingConvention.Cdecl)]
+            [DllImport("i1Pro64.dll", CallingConvention = CallingConvention.Cdecl)]
             public static extern int I1_GetButtonPressedD(IntPtr handle);
 
         }
