@@ -131,7 +131,7 @@ namespace YokozunaProbe
                 lock(sync_access_i1)
                 {
                     I1_ErrorType ret = NativeEyeOneMethods.I1_SetOption(this.I1_handle, "MeasurementMode", "EmissionSpot");
-                    if (0 != (int)ret)
+                    if (I1_ErrorType.eNoError != ret)
                     {
                         Debug.WriteLine("i1Pro MesuamentMode Error{0}", ret);
                     }
@@ -148,7 +148,7 @@ namespace YokozunaProbe
                 lock(sync_access_i1)
                 {
                     I1_ErrorType ret = NativeEyeOneMethods.I1_SetOption(this.I1_handle, "Colorimetric.Illumination", "Emission");
-                    if (0 != (int)ret)
+                    if (I1_ErrorType.eNoError != ret)
                     {
                         Debug.WriteLine("i1Pro Colorimetric.Illumination Error{0}", ret);
                     }
@@ -167,7 +167,7 @@ namespace YokozunaProbe
                 lock(sync_access_i1)
                 {
                     I1_ErrorType ret = NativeEyeOneMethods.I1_SetOption(this.I1_handle, "Colorimetric.Observer", "TwoDegree");
-                    if (0 != (int)ret)
+                    if (I1_ErrorType.eNoError != ret)
                     {
                         Debug.WriteLine("i1Pro Colorimetric.Observer Error{0}", ret);
                     }
@@ -185,7 +185,7 @@ namespace YokozunaProbe
             {
                 lock(sync_access_i1)
                 {
-                    I1_ErrorType ret = NativeEyeOneMethods.I1_SetOption(this.I1_handle, "ColorSpaceDescription.Type", "CIExyY");
+                    NativeEyeOneMethods.I1_SetOption(this.I1_handle, "ColorSpaceDescription.Type", "CIExyY");
                 }
             }
         }
@@ -202,7 +202,7 @@ namespace YokozunaProbe
 				lock (sync_access_i1)
 				{
 					I1_ErrorType ret = NativeEyeOneMethods.I1_SetOption(this.I1_handle, "OnMeasurementSuccessNoLedIndication", "I1_YES");
-					if (0 != (int)ret)
+					if (I1_ErrorType.eNoError != ret)
 					{
 						Debug.WriteLine("i1Pro IndicatorLedKey Error{0}", ret);
 					}
@@ -218,8 +218,7 @@ namespace YokozunaProbe
 		/// <returns>コネクトが確認されれば、真</returns>
 		public bool IsConnect()
 		{
-			bool have_connect = false;
-			have_connect = IsOpen();
+			bool have_connect = IsOpen();
 			if(this.I1_handle != IntPtr.Zero && !have_connect)
 			{
 				//オープンされていない是正処理
