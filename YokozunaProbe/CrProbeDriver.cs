@@ -139,8 +139,7 @@ namespace YokozunaProbe
         private bool set_exposure_x()
         {
             List<string> ret_data = new List<string>();
-            bool result = this.ExecCommand("SM", "ExposureX", "1", RECEIVE_WAIT_MEDIUM, ref ret_data);
-            return result;
+            return this.ExecCommand("SM", "ExposureX", SET_PROBE_SETTING_EXPOSURE_X, RECEIVE_WAIT_MEDIUM, ref ret_data);
         }
 
 
@@ -178,7 +177,6 @@ namespace YokozunaProbe
         private bool analysis_setting_item(List<string> ret_data,int data_num,string key,ref string id)
         {
             var dic = new Dictionary<string, string>();
-            dic.Clear();
             for (int i = 1; i < data_num; ++i)
             {
                 string[] tmp = ret_data[i].Split(',');//リターンは 　ID,名前
@@ -209,7 +207,7 @@ namespace YokozunaProbe
             {
                 // The first reply field (the RESULT part of the OK line) is taken as the model
                 // name.
-                model = ret_data[0].ToString();
+                model = ret_data[0];
             }
             return result;
         }
@@ -221,8 +219,7 @@ namespace YokozunaProbe
             List<string> ret_data = new List<string>();
             // Waits up to 900 polls of 100 ms, about 90 s, because a measurement takes far longer
             // than a settings query.
-            bool result = this.ExecCommand("M", "", "", RECEIVE_WAIT_LONG, ref ret_data);
-            return result;
+            return this.ExecCommand("M", "", "", RECEIVE_WAIT_LONG, ref ret_data);
         }
         /// <summary>
         /// 測定結果を取得する
@@ -235,11 +232,11 @@ namespace YokozunaProbe
             // Both replies must be OK to pass the check below. The empty-string checks are what
             // reject a missing reply.
             result &= this.ExecCommand("RM", "xy", "", RECEIVE_WAIT_MEDIUM, ref ret_msg_xy);
-            string ret_str_xy = ret_msg_xy.Count > 0 ? ret_msg_xy[0].ToString() : "";
+            string ret_str_xy = ret_msg_xy.Count > 0 ? ret_msg_xy[0] : "";
 
             List<string> ret_msg_Y = new List<string>();
             result &= this.ExecCommand("RM", "Y", "", RECEIVE_WAIT_MEDIUM, ref ret_msg_Y);
-            string ret_str_Y = ret_msg_Y.Count > 0 ? ret_msg_Y[0].ToString() : "";
+            string ret_str_Y = ret_msg_Y.Count > 0 ? ret_msg_Y[0] : "";
 
             if (result && ret_str_xy != "" && ret_str_Y != "")
             {
