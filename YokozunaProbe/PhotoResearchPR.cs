@@ -182,7 +182,7 @@ namespace YokozunaProbe
             Monitor.Enter(sync_pr_probe);
             try
             {
-                bool ret = sendMessage(CLEAR_ERROR);
+                sendMessage(CLEAR_ERROR);
                 string recv_message = null;
                 readMessage(out recv_message);
             }
@@ -195,8 +195,7 @@ namespace YokozunaProbe
 
         private bool remoteControlOn()
         {
-            bool ret = sendMessage(REMOTE_MODE_ON);
-            return ret;
+            return sendMessage(REMOTE_MODE_ON);
         }
 
         private bool remoteControlCheck()
@@ -205,7 +204,7 @@ namespace YokozunaProbe
             Monitor.Enter(sync_pr_probe);
             try
             {
-                bool command_ret = sendMessage("PHOTO\n");
+                sendMessage(REMOTE_MODE_ON + "\n");
                 readMessage(out recv_message);
             }
             finally
@@ -517,7 +516,6 @@ namespace YokozunaProbe
             {
                 return false;
             }
-            byte[] buf = new byte[80];
             try
             {
                 // Returns the line without the Environment.NewLine terminator. A closed port marks
@@ -544,7 +542,7 @@ namespace YokozunaProbe
         {
             try
             {
-                string recv_uncheched = serialPort.ReadExisting();
+                serialPort.ReadExisting();
             }
             catch (Exception err)
             {

@@ -300,7 +300,6 @@ namespace YokozunaProbe
             {
                 return false;
             }
-            byte[] buf = new byte[80];
             try
             {
                 // Lines end at "\r"; any "\n" that follows stays in the buffer ahead of the next
@@ -325,7 +324,7 @@ namespace YokozunaProbe
         {
             try
             {
-                string recv_uncheched = serialPort.ReadExisting();
+                serialPort.ReadExisting();
             }
             catch (Exception err)
             {
