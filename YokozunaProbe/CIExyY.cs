@@ -220,7 +220,7 @@ namespace YokozunaProbe
                 // Rounds luminance to one decimal place: 12.34 gives 123 then 12.3, and 12.35
                 // gives 12.4. This holds for non-negative Y only.
                 int Ys = (int)(this._Y * 10 + 0.5);
-                return Ys / (float)10.0;
+                return Ys / 10.0f;
             }
         }
 

@@ -203,7 +203,7 @@ namespace YokozunaProbe
         public int read(ref CIExyY xyY)
         {
             CIExyY[] ciexyY_data = new CIExyY[average_number];
-            double Y = 0.0, cieyY_Y = 0.0, cieyY_x = 0.0, cieyY_y = 0.0;
+            double Y = 0.0, cieyY_x = 0.0, cieyY_y = 0.0;
 
             if (!is_auto_connect)
             {

@@ -8,8 +8,6 @@ using System.Text;
 
 using System.Threading;
 
-using System.Linq;
-
 
 
 namespace YokozunaProbe
@@ -270,7 +268,7 @@ namespace YokozunaProbe
                     string[] items = receive_str.Split(',');
                     // Needs at least 12 comma fields, with Lv, x and y at fields 9, 10 and 11;
                     // shorter replies are logged and requested again.
-                    if (items.Count() >= 12)
+                    if (items.Length >= 12)
                     {
                         // Lv, x, y
                         float lv = float.Parse(items[9], System.Globalization.CultureInfo.InvariantCulture);
@@ -554,7 +552,7 @@ namespace YokozunaProbe
                     // init_usb.
                     cs200.closePipe();
 
-                    int canControlProbNum = cs200.canControlProbNum();
+                    cs200.canControlProbNum();
                     System.Console.WriteLine("Not Connect Cs200");
                 }
             }

@@ -128,10 +128,8 @@ namespace YokozunaProbe
         {
             try
             {
-                ICa i = connect_ca_obj;
-
                 // Zero Calibration
-                i.CalZero();
+                connect_ca_obj.CalZero();
             }
             catch (Exception e)
             {
@@ -157,7 +155,7 @@ namespace YokozunaProbe
                         try
                         {
                             // Trigger On
-                            ((ICa)connect_ca_obj).Measure(0);
+                            connect_ca_obj.Measure(0);
                         }
                         catch (Exception e)
                         {
