@@ -518,9 +518,9 @@ namespace YokozunaProbe
             System.Threading.Monitor.Enter(sync_access_specbos_spectraval);
             try
             {
-                // Uses fixed arguments 0.0, 3 and 1, unlike measuredDataxyY, which takes them from
-                // the fields.
-                ret = NativeJETIDLLMethods.JETI_MeasureEx(dwDevice, 0.0f, 3, 1);
+                // Averages a fixed 3 measurements, unlike measuredDataxyY, which takes
+                // MEASURE_AVERAGING.
+                ret = NativeJETIDLLMethods.JETI_MeasureEx(dwDevice, INTEGRATION_TIME, 3, WAVELENGTH_STEP);
 
                 // Error
                 if (ret != ReturnCodeList.SUCCESS)

@@ -98,10 +98,10 @@ namespace YokozunaProbe
         public static extern uint JETI_CloseRadioEx(ulong dwDevice);
 
         /// <summary>
-        /// The integration time is a float despite the dw prefix. measuredDataXYZ passes 0.0 here.
+        /// fTint is the integration time; both measurement methods pass INTEGRATION_TIME, 0.0.
         /// </summary>
         [DllImport("jeti_radio_ex64.dll")]
-        public static extern uint JETI_MeasureEx(ulong dwDevice, float dwTint, ushort wAver, uint dwStep);
+        public static extern uint JETI_MeasureEx(ulong dwDevice, float fTint, ushort wAver, uint dwStep);
 
         /// <summary>
         /// Status stays true while a measurement is still running; the wrappers poll it until
