@@ -11,12 +11,12 @@ namespace YokozunaProbe
         public const int OK = 0;
 
         /// <summary>
-        /// The n o_ probe
+        /// No probe
         /// </summary>
         public const int NO_PROBE = 1;
 
         /// <summary>
-        /// The illega l_ data
+        /// Illegal data
         /// </summary>
         public const int ILLEGAL_DATA = 2;
     }
