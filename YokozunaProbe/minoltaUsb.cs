@@ -343,7 +343,7 @@ namespace YokozunaProbe
                     {
                         // Minoltaの場合はconnectがfalseになるがcacheが残らないため、
                         // infoを取って確認する方式とする
-                        string dat = connect_ca_obj.CAType;
+                        _ = connect_ca_obj.CAType;
                     }
                     catch (Exception e)
                     {
