@@ -98,16 +98,16 @@ namespace KClmtrBase.KClmtrWrapper
 		/// </summary>
 		public unsafe KClmtrWrap()
 		{
-			DelMeasure measure = this.measure = new DelMeasure(printMeasure);
-			DelFlicker flicker = this.flicker = new DelFlicker(printFlicker);
-			DelCounts counts = this.counts = new DelCounts(printCounts);
+			this.measure = new DelMeasure(printMeasure);
+			this.flicker = new DelFlicker(printFlicker);
+			this.counts = new DelCounts(printCounts);
 			SubClass* ptr = (SubClass*)NativeMethods.@new(6200UL);
 			bool constructed = false;
 			try
 			{
 				// The SubClass is used through its KClmtr view. The cast depends on that part
 				// starting at the same address.
-				this._kclmtr = (KClmtr*)(ptr != null ? NativeMethods.SubClass_ctor(ptr, measure, flicker, counts) : null);
+				this._kclmtr = (KClmtr*)(ptr != null ? NativeMethods.SubClass_ctor(ptr, this.measure, this.flicker, this.counts) : null);
 				constructed = true;
 			}
 			finally

@@ -814,8 +814,7 @@ namespace KClmtrBase
 
 				wMeasurement wm = new wMeasurement(m);
 				*this.m = *wm.m;
-				IDisposable disposable = wm;
-				disposable.Dispose();
+				wm.Dispose();
 				return this;
 			}
 
